@@ -375,7 +375,7 @@ namespace AlphaMorph
 
             // Tutorials are turned off for any game type other than SINGLE, and nothing here turns
             // them on again.
-            if (Globals.gameType != GamePlayManager.GameType.SINGLE)
+            if (Globals.gameType != Globals.GameType.SINGLE_PLAYER)
             {
                 Globals.tutorialsEnabled = false;
             }

@@ -45,7 +45,7 @@ namespace AlphaMorph
         }
 
         public static float musicVolume = .9f;
-        public static AudioEngine.Volume sfxVolume = AudioEngine.Volume.MEDIUM;
+        public static AudioEngine.Volume sfxVolume = AudioEngine.Volume.Medium;
 
         /// <summary>
         /// Convert a Vecto3 to a quaternion, such that vector = Vector3.Forward * quaternion

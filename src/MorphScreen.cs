@@ -120,6 +120,8 @@ namespace AlphaMorph
 
         private SpriteFont tickerFont;
 
+        private SpriteFont d;
+
         private ArrayPosition arrayPosition = new ArrayPosition(0, 0);
 
         /******************************************/
@@ -145,6 +147,7 @@ namespace AlphaMorph
         { 
             //load each texture
             base.LoadContent();
+            d = Globals.alphaMorph.Content.Load<SpriteFont>("Fonts/energydiskfont");
             swatch = Globals.alphaMorph.Content.Load<Texture2D>("Hud elements\\swatch");
             MenuEntryCheckbox.Checked = Globals.alphaMorph.Content.Load<Texture2D>("Textures\\checked");
             MenuEntryCheckbox.Unchecked = Globals.alphaMorph.Content.Load<Texture2D>("Textures\\unchecked");

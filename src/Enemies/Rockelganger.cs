@@ -1,6 +1,4 @@
 #region Using Statements
-using GameLibrary.Physics;
-using GameLibrary.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;

@@ -1,7 +1,7 @@
 using System;
 using Microsoft.Xna.Framework;
 using AlphaMorph.MenuSystem;
-using AlphaMorph.MenuSystem.TutorialSystem;
+using static AlphaMorph.MenuSystem.TutorialSystem;
 
 namespace AlphaMorph.Event
 {

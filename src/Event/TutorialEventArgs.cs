@@ -1,5 +1,5 @@
 using System;
-using AlphaMorph.MenuSystem.TutorialSystem;
+using static AlphaMorph.MenuSystem.TutorialSystem;
 
 namespace AlphaMorph.Event
 {
@@ -70,6 +70,22 @@ namespace AlphaMorph.Event
             this.Extra1 = extra1;
 
             this.Total += 1;
+        }
+
+        /// <summary>
+        /// Constructor
+        /// </summary>
+        /// <param name="theMessage">The tutorial message to send</param>
+        /// <param name="extras">Up to two pieces of additional information, as Extra and Extra1</param>
+        public TutorialEventArgs(TutorialMessage theMessage, params object[] extras)
+            : this(theMessage)
+        {
+            if (extras.Length > 0)
+                this.Extra = extras[0].ToString();
+            if (extras.Length > 1)
+                this.Extra1 = extras[1].ToString();
+
+            this.Total += extras.Length;
         }
     }
 }

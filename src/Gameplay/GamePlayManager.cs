@@ -400,7 +400,7 @@ namespace AlphaMorph.Gameplay
         {
             foreach (Player player in players)
             {                
-                player.DetailedHud = new Hud.DetailedHud(player.PlayerViewport, player.PlayerName, player.PlayerIndex.ToString(), players.Count, player.PlayerPosition, player);
+                player.DetailedHud = new Hud.PlayerHud(player.PlayerViewport, player.PlayerName, player.PlayerIndex.ToString(), players.Count, player.PlayerPosition, player);
                 player.CockpitHud = new Hud.CockpitHud(player.PlayerViewport, player.PlayerName, player.PlayerIndex.ToString(), players.Count, player.PlayerPosition, player);
 
                 player.Hud = (player.PlayerShip.IsCockpitView) ? player.CockpitHud : player.DetailedHud;
@@ -1203,7 +1203,7 @@ namespace AlphaMorph.Gameplay
                         dge.Draw(gameTime, player.Camera, ref planetoidModel, true);
                     }
                 }
-                else if(dge.BoundingSphere.Intersects(boundingFrustum))
+                else if(boundingFrustum.Intersects(dge.BoundingSphere))
                 {
                     dgesDrawn++;
 

@@ -7,10 +7,8 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
 using AlphaMorph.Hud;
-using AlphaMorph.InGameMenus;
 using GameLibrary.Camera;
 using AlphaMorph.Ships;
-using AlphaMorph.Cameras;
 
 namespace AlphaMorph.Gameplay
 {

@@ -7,14 +7,9 @@ using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 
-using GameLibrary.Timing;
 
 using AlphaMorph.Ships;
 using AlphaMorph.Gameplay;
-using AlphaMorph.Stages;
-using AlphaMorph.Pickups;
-using AlphaMorph.Drawing;
-using AlphaMorph.Battle;
 
 namespace AlphaMorph.Hud
 {

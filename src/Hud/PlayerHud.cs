@@ -4,7 +4,6 @@ using Microsoft.Xna.Framework.Graphics;
 using AlphaMorph.Stage;
 using Microsoft.Xna.Framework.Content;
 using System.Xml.Serialization;
-using AlphaMorph.GameState;
 using AlphaMorph.Gameplay;
 
 namespace AlphaMorph.Hud

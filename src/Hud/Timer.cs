@@ -165,8 +165,7 @@ namespace AlphaMorph.Hud
         #region Draw
         public void Draw()
         {
-            // The bar is hidden on a failed stage even while active.
-            if (active && GamePlayManager.stageState != GamePlayManager.StageState.FAIL)
+            if (active)
             {
                 spriteBatch.Begin(SpriteSortMode.Immediate, BlendState.AlphaBlend);
                 spriteBatch.Draw(background, destinationRect, null, backgroundColor, 0, Vector2.Zero, SpriteEffects.None, 0);

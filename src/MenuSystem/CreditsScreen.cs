@@ -8,8 +8,6 @@ using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Storage;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Audio;
-using GameLibrary.MenuSystem;
-using AlphaMorph.Inputs;
 using GameLibrary.Camera;
 
 

@@ -36,7 +36,7 @@ namespace AlphaMorph.MenuSystem
         /// </summary>
         /// <param name="screen"></param>
         /// <param name="controllingPlayer"></param>
-        void AddScreen(Screen screen, PlayerIndex? controllingPlayer);
+        void AddScreen(Screen screen, PlayerIndex? controllingPlayer = null);
 
         /// <summary>
         /// Removes a screen from the screen manager.

@@ -8,7 +8,6 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input.Touch;
 using AlphaMorph;
-using GameLibrary.Stats;
 
 namespace AlphaMorph.MenuSystem
 {

@@ -358,7 +358,7 @@ namespace AlphaMorph.MenuSystem
             // entries 64 pixels left while coming on or 128 right while going off.
             float transitionOffset = (float)Math.Pow(TransitionPosition, 2);
 
-            if (ScreenState == ScreenState.TransitionOn)
+            if (ScreenState == ScreenStates.TRANSITION_ON)
                 position.X -= transitionOffset * 256;
             else
                 position.X += transitionOffset * 512;
@@ -374,7 +374,7 @@ namespace AlphaMorph.MenuSystem
 
             Vector2 titlePosition = new Vector2(viewport.Width / 2, 80);
             Vector2 titleOrigin = menuFont.MeasureString(menuTitle) / 2;
-            Color titleColor = new Color(255, 0, 0, TransitionAlpha);
+            Color titleColor = new Color(255, 0, 0, (int)TransitionAlpha);
             float titleScale = 1.25f;
 
             titlePosition.Y -= transitionOffset * 100;
@@ -414,7 +414,7 @@ namespace AlphaMorph.MenuSystem
             Vector2 position = menuPosition;
             float transitionOffset = (float)Math.Pow(TransitionPosition, 2);
 
-            if (ScreenState == ScreenState.TransitionOn)
+            if (ScreenState == ScreenStates.TRANSITION_ON)
                 position.X -= transitionOffset * 256;
             else
                 position.X += transitionOffset * 512;

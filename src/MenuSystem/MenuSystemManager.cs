@@ -8,11 +8,9 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using AlphaMorph.Event;
-using AlphaMorph.Controllers;
 #endregion
 
 using AlphaMorph.MenuSystem.Screens;
-using AlphaMorph.GameState;
 
 namespace AlphaMorph.MenuSystem
 {
@@ -209,7 +207,7 @@ namespace AlphaMorph.MenuSystem
         {
         }
 
-        public void AddScreen(Screen screen, PlayerIndex? controllingPlayer)
+        public void AddScreen(Screen screen, PlayerIndex? controllingPlayer = null)
         {
             screen.ControllingPlayer = controllingPlayer;
             screen.MenuSystemManager = this;
@@ -270,7 +268,7 @@ namespace AlphaMorph.MenuSystem
             spriteBatch.Begin();
             spriteBatch.Draw(blankTexture,
                              new Rectangle(0, 0, viewport.Width, viewport.Height),
-                             new Color(0, 0, 0, (Byte)alpha));
+                             new Color(0, 0, 0, (int)(Byte)alpha));
             spriteBatch.End();
         }
 

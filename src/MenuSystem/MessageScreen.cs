@@ -73,7 +73,7 @@ namespace AlphaMorph.MenuSystem
                                                  (int)textSize.X + 64,
                                                  (int)textSize.Y + 32);
 
-            Color color = new Color(255, 255, 255, TransitionAlpha);
+            Color color = new Color(255, 255, 255, (int)TransitionAlpha);
 
             spriteBatch.Begin();
 

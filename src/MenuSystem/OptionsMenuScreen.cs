@@ -10,10 +10,7 @@ using Microsoft.Xna.Framework.Media;
 using AlphaMorph.SpaceEnvironment;
 using AlphaMorph.Enemies;
 using GameLibrary.Audio;
-using GameLibrary.Ships;
 using AlphaMorph.Properties;
-using GameLibrary.Graphics;
-using GameLibrary.Menu;
 #endregion
 
 namespace AlphaMorph.MenuSystem

@@ -4,7 +4,6 @@ using Microsoft.Xna.Framework.Graphics;
 using AlphaMorph.Event;
 using Microsoft.Xna.Framework.Content;
 using AlphaMorph.Hud;
-using AlphaMorph.Input;
 using AlphaMorph.MenuSystem.Screens;
 
 namespace AlphaMorph.MenuSystem

@@ -237,7 +237,7 @@ namespace AlphaMorph.MenuSystem
             }
             else if (destination == Destination.GAME)
             {
-                Globals.alphaMorph.game.GameUnpaused(this, EventArgs.Empty);
+                eventManager.GameUnpaused(this, EventArgs.Empty);
             }
         }//end method, Transition.
 

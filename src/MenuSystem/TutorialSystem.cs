@@ -8,8 +8,6 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework;
-using AlphaMorph.Input;
-using AlphaMorph.Audio;
 
 namespace AlphaMorph.MenuSystem
 {

@@ -212,7 +212,7 @@ namespace AlphaMorph.MenuSystem
         {
             PlayerIndex playerIndex = default(PlayerIndex);
             return input.ButtonJustPressed(Buttons.Start, null,
-                ref playerIndex);
+                out playerIndex);
         }
 
         /// <summary>

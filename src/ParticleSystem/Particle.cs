@@ -1,7 +1,6 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Audio;
-using AlphaMorph.Animation;
 using AlphaMorph.Gameplay;
 
 namespace AlphaMorph.ParticleSystem

@@ -140,13 +140,13 @@ namespace AlphaMorph.ParticleSystem
         /// <summary>
         /// Initializes particle system by its child's method InitializeSettings.
         /// </summary>
-        abstract public void InitializeConstants(ParticleSettings settings);
+        public virtual void InitializeConstants(ParticleSettings settings) { }
 
         /// <summary>
         /// Initialize setting for the various particle systems.
         /// </summary>
         /// <param name="settings"> The setting object we want to initialize.</param>
-        abstract protected void InitializeSettings(ParticleSettings settings);
+        protected virtual void InitializeSettings(ParticleSettings settings) { }
 
         /// <summary>
         /// Particle system constructor.

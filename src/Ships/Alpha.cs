@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using GameLibrary.Input;
-using GameLibrary.Stage;
 using GameLibrary.Camera;
 using AlphaMorph.Hud;
 using Microsoft.Xna.Framework.Input;
@@ -727,7 +726,7 @@ namespace AlphaMorph.Ships
         {
             if (thrusterLevel + morphRequest >= alphaSettings.ThrusterStartingLevel
                 && thrusterLevel + morphRequest < alphaSettings.ThrusterLevelCount
-                && thrusterModel.MorphState != MorphState.Morphing)
+                && thrusterModel.MorphState != MorphingModel.State.MORPHING)
             {
                 if (Globals.gameType == Globals.GameType.BATTLE_MODE 
                     || totalUpgrades + morphRequest <= (UpgradesRequiredThisStage * (Stage + 1)))
@@ -775,7 +774,7 @@ namespace AlphaMorph.Ships
         {
             if (shieldLevel + morphRequest >= alphaSettings.ShieldStartingLevel
                 && shieldLevel + morphRequest < alphaSettings.ShieldLevelCount
-                && shieldModel.MorphState != MorphState.Morphing)
+                && shieldModel.MorphState != MorphingModel.State.MORPHING)
             {
                 if (Globals.gameType == Globals.GameType.BATTLE_MODE
                     || totalUpgrades + morphRequest <= (UpgradesRequiredThisStage * (Stage + 1)))
@@ -816,7 +815,7 @@ namespace AlphaMorph.Ships
         {
             if (missileLevel + morphRequest >= alphaSettings.MissileStartingLevel
                 && missileLevel + morphRequest < alphaSettings.MissileLevelCount
-                && missileModel.MorphState != MorphState.Morphing)
+                && missileModel.MorphState != MorphingModel.State.MORPHING)
             {
                 if (Globals.gameType == Globals.GameType.BATTLE_MODE
                     || totalUpgrades + morphRequest <= (UpgradesRequiredThisStage * (Stage + 1)))
@@ -857,7 +856,7 @@ namespace AlphaMorph.Ships
             int currentLevel = 0;
             if (laserLevel + morphRequest >= alphaSettings.LasersStartingLevel
                 && laserLevel + morphRequest < alphaSettings.LaserLevelCount
-                && laserModel.MorphState != MorphState.Morphing)
+                && laserModel.MorphState != MorphingModel.State.MORPHING)
             {
                 if (Globals.gameType == Globals.GameType.BATTLE_MODE
                     || totalUpgrades + morphRequest <= (UpgradesRequiredThisStage * (Stage + 1)))

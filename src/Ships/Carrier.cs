@@ -3,11 +3,9 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using GameLibrary;
 using GameLibrary.Camera;
-using GameLibrary.Model;
 using AlphaMorph.Gameplay;
 using AlphaMorph.WeaponSystem;
 using AlphaMorph.ParticleSystem;
-using AlphaMorph.Ships.ActionMapper;
 using AlphaMorph.Properties;
 
 namespace AlphaMorph.Ships

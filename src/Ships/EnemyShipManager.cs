@@ -7,7 +7,6 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using AlphaMorph.Gameplay;
 using AlphaMorph.Stage;
-using GameLibrary.Physics;
 
 namespace AlphaMorph.Ships
 {

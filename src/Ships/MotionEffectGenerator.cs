@@ -2,7 +2,6 @@ using System;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework;
 using GameLibrary.Camera;
-using GameLibrary.ParticleSystem;
 
 
 namespace AlphaMorph.Ships

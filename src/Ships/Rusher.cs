@@ -1,19 +1,10 @@
 using System.Collections.Generic;
-using GameLibrary.HelperClasses;
 using Microsoft.Xna.Framework;
 using AlphaMorph.Event;
 using AlphaMorph.WeaponSystem;
-using GameLibrary.Particle2DSystem;
-using AlphaMorph.AI;
-using GameLibrary.HUD;
-using AlphaMorph.Mothership;
-using AlphaMorph.Spawn;
 using AlphaMorph.ParticleSystem;
-using AlphaMorph.EffectSystem;
 using GameLibrary.Audio;
 using GameLibrary;
-using GameLibrary.Threading;
-using AlphaMorph.Event.EventArgs;
 using AlphaMorph.Gameplay;
 
 namespace AlphaMorph.Ships

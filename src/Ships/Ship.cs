@@ -12,7 +12,7 @@ using AlphaMorph.Gameplay;
 namespace AlphaMorph.Ships
 {
     /// <summary>
-    /// Base class for all ships. It gathers flight input through the abstract request methods, runs
+    /// Base class for all ships. It gathers flight input through the virtual request methods, runs
     /// the weapon and shield systems, applies stun from an Alpha, and plays a shader-driven shatter
     /// before the entity is tombstoned.
     /// </summary>
@@ -87,24 +87,24 @@ namespace AlphaMorph.Ships
         private float currentShatterTime;
 
         //Virtual Properties
-        protected abstract float PitchRequested(GameTime gameTime);
-        protected abstract float YawRequested(GameTime gameTime);
-        protected abstract float ThrustRequested(GameTime gameTime);
-        protected abstract float StrafeRequested(GameTime gameTime);
+        protected virtual float PitchRequested(GameTime gameTime) { return 0; }
+        protected virtual float YawRequested(GameTime gameTime) { return 0; }
+        protected virtual float ThrustRequested(GameTime gameTime) { return 0; }
+        protected virtual float StrafeRequested(GameTime gameTime) { return 0; }
 
-        //Weapon abstracts
+        //Weapon requests
 
-        protected abstract bool FireMainWeaponRequested();
-        protected abstract bool FireSecondaryWeaponRequested();
-        protected abstract bool FireTertiaryWeaponRequested();
-        protected abstract bool BoosterActivationRequested();
+        protected virtual bool FireMainWeaponRequested() { return false; }
+        protected virtual bool FireSecondaryWeaponRequested() { return false; }
+        protected virtual bool FireTertiaryWeaponRequested() { return false; }
+        protected virtual bool BoosterActivationRequested() { return false; }
 
-        protected abstract bool BrakeRequested();
+        protected virtual bool BrakeRequested() { return false; }
 
-        protected abstract void FireLasers(GameTime gameTime);
-        protected abstract void FireMissiles(GameTime gameTime);
-        protected abstract void FireRepulsar(GameTime gameTime);
-        protected abstract void FireBoosterRocket(GameTime gameTime);
+        protected virtual void FireLasers(GameTime gameTime) { }
+        protected virtual void FireMissiles(GameTime gameTime) { }
+        protected virtual void FireRepulsar(GameTime gameTime) { }
+        protected virtual void FireBoosterRocket(GameTime gameTime) { }
 
         public bool Stunned
         {

@@ -3,7 +3,6 @@ using AlphaMorph.Gameplay;
 using AlphaMorph.Stage;
 using AlphaMorph.Ships;
 using Microsoft.Xna.Framework.Graphics;
-using GameLibrary.Model;
 using GameLibrary.Camera;
 using AlphaMorph.Hud;
 

@@ -5,8 +5,6 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using AlphaMorph.Ships;
 using GameLibrary.Camera;
-using AlphaMorph.Ships.Player;
-using AlphaMorph.Weapons;
 
 namespace AlphaMorph.SpaceEnvironment
 {

@@ -1,7 +1,6 @@
 using Microsoft.Xna.Framework;
 using AlphaMorph.Gameplay;
 using Microsoft.Xna.Framework.Graphics;
-using GameLibrary.Model;
 using GameLibrary.Camera;
 using AlphaMorph.Ships;
 using AlphaMorph.Stage;

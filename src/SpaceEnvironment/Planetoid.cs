@@ -11,10 +11,8 @@ using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using AlphaMorph.Gameplay;
-using GameLibrary.Collision;
 using AlphaMorph.Properties;
 using GameLibrary.Camera;
-using GameLibrary.Physics;
 
 namespace AlphaMorph.SpaceEnvironment
 {

@@ -6,10 +6,7 @@ using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Graphics;
 using AlphaMorph.MenuSystem;
 using GameLibrary.Audio;
-using GameLibrary.Menu;
-using GameLibrary.Ships;
 using AlphaMorph.Properties;
-using GameLibrary.Physics;
 using System.Security.Cryptography;
 #endregion
 

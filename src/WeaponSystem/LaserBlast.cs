@@ -5,7 +5,6 @@ using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Content;
 using GameLibrary.Camera;
-using GameLibrary.Exceptions;
 using AlphaMorph.Gameplay;
 using AlphaMorph.Ships;
 using GameLibrary;

@@ -2,7 +2,6 @@ using Microsoft.Xna.Framework;
 
 using AlphaMorph.Ships;
 using AlphaMorph.Gameplay;
-using AlphaMorph.Weapons;
 
 namespace AlphaMorph.WeaponSystem
 {

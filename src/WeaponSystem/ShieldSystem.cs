@@ -17,7 +17,6 @@ using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Net;
 using Microsoft.Xna.Framework.Storage;
 using AlphaMorph.Properties;
-using GameLibrary.Physics;
 using GameLibrary.Camera;
 using AlphaMorph.Ships;
 using AlphaMorph.Gameplay;

@@ -56,7 +56,7 @@ namespace AlphaMorph.MenuSystem.MenuScreens
 
             // The measured size of the first line is never used; each line is measured again when
             // drawn.
-            Vector2 storyTextSize = font.MeasureString(STORY[0]);
+            Vector2 storyTextSize = menuFont.MeasureString(STORY[0]);
             Vector2 center = new Vector2(menuSystemManager.SpriteBatch.GraphicsDevice.Viewport.TitleSafeArea.Center.X,
                 menuSystemManager.SpriteBatch.GraphicsDevice.Viewport.TitleSafeArea.Center.Y);
             
@@ -72,21 +72,21 @@ namespace AlphaMorph.MenuSystem.MenuScreens
             for(int i = 0; i < STORY.Length; i++)
             {
                 Vector2 position;
-                Vector2 lineSize = font.MeasureString(STORY[i]);
+                Vector2 lineSize = menuFont.MeasureString(STORY[i]);
                 // Each line is centred by subtracting half its own width, and rows are spaced at
                 // 1.2 times line height; with a 20-pixel line, row 3 sits 72 pixels below the top.
                 position = new Vector2(drawLocation.X - lineSize.X/2,
                     drawLocation.Y + lineSize.Y*1.2f*i);
 
-                spriteBatch.DrawString(font, STORY[i], position, Color.White);
+                spriteBatch.DrawString(menuFont, STORY[i], position, Color.White);
             }
 
-            Vector2 promptSize = font.MeasureString(PROMPT);
+            Vector2 promptSize = menuFont.MeasureString(PROMPT);
             // The prompt is pinned to the title-safe bottom regardless of how many story lines
             // there are.
             Vector2 promptPosition = new Vector2(drawLocation.X - promptSize.X/2,
                 Globals.alphaMorph.GraphicsDevice.Viewport.TitleSafeArea.Bottom - promptSize.Y);
-            spriteBatch.DrawString(font, PROMPT, promptPosition, Color.Red);
+            spriteBatch.DrawString(menuFont, PROMPT, promptPosition, Color.Red);
             spriteBatch.End();
         }
     }
