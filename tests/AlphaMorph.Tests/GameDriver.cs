@@ -1,0 +1,81 @@
+using System;
+using System.IO;
+using System.Linq;
+using AlphaMorph.MenuSystem;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
+using VirtualControllers;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace AlphaMorph.Tests
+{
+    /// <summary>
+    /// Runs the real game frame by frame, played through virtual controllers.
+    /// </summary>
+    sealed class GameDriver : IDisposable
+    {
+        public readonly AlphaMorphGame Game;
+        public readonly VirtualGamePad One, Two;
+
+        public GameDriver(int pads = 1)
+        {
+            Directory.SetCurrentDirectory(AppContext.BaseDirectory);
+            Game = new AlphaMorphGame();
+            One = new VirtualGamePad();
+            if (pads > 1)
+                Two = new VirtualGamePad();
+            Game.RunOneFrame();
+        }
+
+        public void Frames(int count)
+        {
+            for (int i = 0; i < count; i++)
+                Game.RunOneFrame();
+        }
+
+        /// <summary>Presses and releases a button, then waits out the menus' 50 ms polling delay.</summary>
+        public void Tap(Buttons button, VirtualGamePad pad = null)
+        {
+            pad = pad ?? One;
+            pad.Press(button);
+            Frames(1);
+            pad.Release(button);
+            Frames(5);
+        }
+
+        public Screen[] Screens
+        {
+            get { return ((MenuSystemManager)Game.Services.GetService(typeof(IMenuSystemManager))).GetScreens(); }
+        }
+
+        public string Top
+        {
+            get { return Screens.Length == 0 ? null : Screens.Last().GetType().Name; }
+        }
+
+        /// <summary>Runs frames until the condition holds, failing after the given number of frames.</summary>
+        public void Until(Func<bool> condition, int maxFrames = 600)
+        {
+            for (int i = 0; i < maxFrames && !condition(); i++)
+                Game.RunOneFrame();
+            Assert.True(condition(), "the game did not get there; top screen: " + Top);
+        }
+
+        /// <summary>Splash, title (Start) and the main menu.</summary>
+        public void ToMainMenu()
+        {
+            Until(() => Top == "TitleScreen");
+            Tap(Buttons.Start);
+            Until(() => Top == "MainMenuScreen");
+        }
+
+        public void Dispose()
+        {
+            Two?.Dispose();
+            One.Dispose();
+            Game.Dispose();
+        }
+    }
+}
