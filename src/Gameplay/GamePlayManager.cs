@@ -667,6 +667,7 @@ namespace AlphaMorph.Gameplay
 
                 if (Globals.gameType == Globals.GameType.SINGLE_PLAYER || Globals.gameType == Globals.GameType.CO_OP)
                 {
+                    enemyShipManager.UpgradesThisStage = players.Sum(player => player.PlayerShip.TotalUpgrades - player.PlayerShip.UpgradesAtStartOfStage);
                     enemyShipManager.Update(gameTime);
                     UpdateShipCounts();
                 }
@@ -674,6 +675,8 @@ namespace AlphaMorph.Gameplay
                 UpdateDynamicGameEntities(gameTime);
 
                 setting.Update(gameTime);
+                wormhole.Update(gameTime);
+                gateway.Update(gameTime);
 
                 CheckForCollisions(gameTime);
 
@@ -934,7 +937,7 @@ namespace AlphaMorph.Gameplay
                     // Stage numbers in the tutorial text are one-based, so the next stage is shown
                     // as currentStage + 2. The message is skipped when that number would pass
                     // STAGE_COUNT, that is, when the gateway leads out of the last stage.
-                    if (currentStage + 2 < STAGE_COUNT)
+                    if (currentStage + 2 <= STAGE_COUNT)
                     {
                         eventManager.TutorialTriggered(this, new TutorialEventArgs(TutorialSystem.TutorialMessage.NEXT_LEVEL_PORTAL_OPEN_1, (currentStage + 2).ToString()));
                     }
@@ -1303,6 +1306,8 @@ namespace AlphaMorph.Gameplay
 
             // Bloom renders into its own target. The render target is then rebound to the player's
             // target so the background and the bloomed scene can be composed over it.
+            wormhole.Draw(gameTime, player.Camera);
+            gateway.Draw(gameTime, player.Camera);
             bloom[(int)player.PlayerIndex].Draw(gameTime);
 
             Globals.alphaMorph.GraphicsDevice.Clear(Color.Black);
@@ -1782,6 +1787,7 @@ namespace AlphaMorph.Gameplay
             planetoidModel = Globals.alphaMorph.Content.Load<Model>(stageParameters.centroidTexturePath);
 
             planetoid.SetSphere(planetoidModel);
+            AddDynamicGameEntity(planetoid);
 
             // Models, viewports, render targets, ships, HUDs and cameras are created only on the
             // first load. Later loads pass true and reuse them.
@@ -1804,7 +1810,7 @@ namespace AlphaMorph.Gameplay
                 enemyShipManager = new EnemyShipManager(this, stageParameters, false);
             }
 
-            wormhole = new Portal(Vector3.Down * stageParameters.gatewayDistance , stageParameters.wormholeRadius, stageParameters.wormholeParticleCount,
+            wormhole = new Portal(Vector3.Down * stageParameters.wormholeDistance , stageParameters.wormholeRadius, stageParameters.wormholeParticleCount,
                 stageParameters.wormholeSwirlRate, stageParameters.wormholeReleaseTime, stageParameters.wormholeYDecrementRate);
 
             gateway = new Portal(Vector3.Up * stageParameters.gatewayDistance, stageParameters.gatewayRadius, stageParameters.gatewayParticleCount, 

@@ -732,7 +732,7 @@ namespace AlphaMorph.Ships
                     || totalUpgrades + morphRequest <= (UpgradesRequiredThisStage * (Stage + 1)))
                 {
                     int currentLevel = 0;
-                    int cost = morphRequest > 0 ? ThrusterSystemSettings.upgradeCost : ThrusterSystemSettings.downgradeCost;
+                    int cost = morphRequest > 0 ? ThrusterSystemSettings.upgradeCost : alphaSettings.ThrusterPlatformSettings[thrusterLevel - 1].downgradeCost;
                     if (energy >= cost)
                     {
                         float duration = morphRequest > 0

@@ -133,11 +133,9 @@ namespace AlphaMorph.Ships
                         if (DistanceToTarget < this.breakAwayDistance)
                         {
                             status = Status.GOING_ROUND;
-                            // The retreat point is twice the negated vector to the target. That is
-                            // a position near the world origin, not relative to this ship, so
-                            // whether it points away from the target depends on what
-                            // VectorToTarget holds.
-                            this.pointOfRetreat = -this.VectorToTarget * 2;
+                            // The retreat point lies behind this ship, away from the target, at
+                            // twice the distance to it.
+                            this.pointOfRetreat = position - this.VectorToTarget * 2;
                             // This returns rather than breaks, so no movement or firing happens in
                             // the frame the ship breaks away.
                             return;

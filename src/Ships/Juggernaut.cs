@@ -66,7 +66,7 @@ namespace AlphaMorph.Ships
             podLocations = new List<Vector3>();
 
             // A box from -40 to 40 on X gives 40, the distance from the ship's center to each pod.
-            float tipToTipDiameter = Math.Abs(this.boundingBox.Max.X) + Math.Abs(this.boundingBox.Min.X);
+            float tipToTipDiameter = this.boundingBox.Max.X - this.boundingBox.Min.X;
             tipToTipDiameter /= 2;
 
             this.laserSysPositiveX.Settings.pods.Clear();

@@ -323,7 +323,7 @@ namespace AlphaMorph.Stage
                 // Draw
                 AlphaMorphGame.game.GraphicsDevice.DrawUserPrimitives
                     <VertexParticle>(PrimitiveType.LineList, particles, 0,
-                                     particles.Length - 1);
+                                     particles.Length / 2);
 
 
             }

@@ -256,12 +256,8 @@ namespace AlphaMorph.WeaponSystem
         private bool AcquireTarget()
         {
             List<Ship> shipList = GamePlayManager.GetShips();
-            if (Globals.gameType == Globals.GameType.BATTLE_MODE ||
-                Globals.gameType == Globals.GameType.CO_OP)
-            {
-                // Exact type match, so subclasses of Alpha stay candidates.
-                ListExtensions.RemoveAll(shipList, ship => ship.GetType() == typeof(Alpha));
-            }
+            // Ships that share the missile's tag are on its own side.
+            ListExtensions.RemoveAll(shipList, ship => ship.Tag == Tag);
 
             if (shipList.Count == 0)
             {
