@@ -71,6 +71,25 @@ namespace AlphaMorph.Tests
             Until(() => Top == "MainMenuScreen");
         }
 
+        public GameStateManager.GameState State
+        {
+            get { return Game.GameStateManager.State; }
+        }
+
+        /// <summary>Single Player, Begin Game, the story screen, then frames until stage 0 is playing.</summary>
+        public void ToSinglePlayerGame()
+        {
+            ToMainMenu();
+            Tap(Buttons.A);
+            Until(() => Top == "GameplaySettingsScreen");
+            for (int i = 0; i < 5; i++)
+                Tap(Buttons.DPadDown);
+            Tap(Buttons.A);
+            Until(() => Top == "StoryScreen");
+            Tap(Buttons.A);
+            Until(() => State == GameStateManager.GameState.GAME);
+        }
+
         public void Dispose()
         {
             Two?.Dispose();
