@@ -432,7 +432,7 @@ namespace AlphaMorph
         /// </summary>
         private void OnTutorialTriggered(object sender, TutorialEventArgs e)
         {
-            if (AlphaMorphGame.game.GameStateManager.GamePlayManager.Alphas.Count != 1)
+            if (GamePlayManager.GetAlphas().Count != 1)
             {
                 return;
             }
