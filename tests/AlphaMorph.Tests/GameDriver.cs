@@ -22,6 +22,8 @@ namespace AlphaMorph.Tests
         public GameDriver(int pads = 1)
         {
             Directory.SetCurrentDirectory(AppContext.BaseDirectory);
+            // Each test starts with the settings of a new process.
+            typeof(Globals).TypeInitializer.Invoke(null, null);
             Game = new AlphaMorphGame();
             One = new VirtualGamePad();
             if (pads > 1)
