@@ -509,7 +509,7 @@ namespace AlphaMorph.Ships
 
         protected virtual void UpdateVelocity()
         {
-            velocity += thrust;
+            velocity = thrust;
         }
 
         protected virtual void ClampVelocity(bool boosting)
