@@ -70,7 +70,7 @@ namespace AlphaMorph.Ships
             {
                 case Status.ATTACKING:
                     // Movement
-                    Ray AttackRay = new Ray(position, target.Position - position);
+                    Ray AttackRay = new Ray(position, Vector3.Normalize(target.Position - position));
                     DynamicGameEntity AttackObject = GamePlayManager.FirstObjectHitByRay(shipSettings.Tag, AttackRay);
 
                     // The ship fires only with a clear line of sight, meaning the first entity the
