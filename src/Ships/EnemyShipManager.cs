@@ -86,7 +86,12 @@ namespace AlphaMorph.Ships
 		public int UpgradesThisStage
 		{
 			get { return upgradesCurrentStage; }
-			set { upgradesCurrentStage = value; }
+			set
+			{
+				upgradesCurrentStage = value;
+				if (carrier != null && !carrier.Tombstoned)
+					carrier.EnemyShipManager.UpgradesThisStage = value;
+			}
 		}
 
 		public List<Vector3> LaunchPoints
