@@ -90,7 +90,7 @@ namespace AlphaMorph.Ships
 			{
 				upgradesCurrentStage = value;
 				if (carrier != null && !carrier.Tombstoned)
-					carrier.EnemyShipManager.UpgradesThisStage = value;
+					carrier.EnemyShipManager.upgradesCurrentStage = value;
 			}
 		}
 
