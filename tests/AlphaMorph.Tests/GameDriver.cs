@@ -22,8 +22,16 @@ namespace AlphaMorph.Tests
         public GameDriver(int pads = 1)
         {
             Directory.SetCurrentDirectory(AppContext.BaseDirectory);
-            // Each test starts with the settings of a new process.
-            typeof(Globals).TypeInitializer.Invoke(null, null);
+            // Each test starts with the settings of a new process (Globals' initial values).
+            Globals.difficultySetting = Globals.difficultySettings.GrimDetermination;
+            Globals.playerCount = 1;
+            Globals.gameType = Globals.GameType.SINGLE_PLAYER;
+            Globals.xAxes = new bool[4];
+            Globals.yAxes = new bool[4];
+            Globals.playerActive = new bool[4];
+            Globals.tutorialsEnabled = false;
+            Globals.musicVolume = .9f;
+            Globals.sfxVolume = GameLibrary.Audio.AudioEngine.Volume.Medium;
             Game = new AlphaMorphGame();
             One = new VirtualGamePad();
             if (pads > 1)
