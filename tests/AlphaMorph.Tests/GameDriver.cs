@@ -73,9 +73,12 @@ namespace AlphaMorph.Tests
             Assert.True(condition(), "the game did not get there; top screen: " + Top);
         }
 
-        /// <summary>Splash, title (Start) and the main menu.</summary>
+        /// <summary>Start on the splash screen (once the menus poll the pad) and on the title screen.</summary>
         public void ToMainMenu()
         {
+            Until(() => Top == "SplashScreen");
+            Frames(5);
+            Tap(Buttons.Start);
             Until(() => Top == "TitleScreen");
             Tap(Buttons.Start);
             Until(() => Top == "MainMenuScreen");

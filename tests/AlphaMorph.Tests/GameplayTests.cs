@@ -36,24 +36,13 @@ namespace AlphaMorph.Tests
             throw new MissingFieldException(owner.GetType().Name, name);
         }
 
-        /// <summary>Start on the splash screen (once the menus poll the pad) and on the title screen.</summary>
-        static void ToMainMenu(GameDriver driver)
-        {
-            driver.Until(() => driver.Top == "SplashScreen");
-            driver.Frames(5);
-            driver.Tap(Buttons.Start);
-            driver.Until(() => driver.Top == "TitleScreen");
-            driver.Tap(Buttons.Start);
-            driver.Until(() => driver.Top == "MainMenuScreen");
-        }
-
         /// <summary>
         /// Main menu, Single Player, the game settings chosen on the settings screen (Y axis,
         /// viewpoint, messages), Begin Game and the story screen; returns once stage 0 is playing.
         /// </summary>
         static GamePlayManager ToGame(GameDriver driver, bool invertY = false, bool cockpit = false, bool messages = false)
         {
-            ToMainMenu(driver);
+            driver.ToMainMenu();
             driver.Tap(Buttons.A);
             driver.Until(() => driver.Top == "GameplaySettingsScreen");
             driver.Tap(Buttons.DPadDown);
@@ -108,7 +97,7 @@ namespace AlphaMorph.Tests
         {
             using (var driver = new GameDriver())
             {
-                ToMainMenu(driver);
+                driver.ToMainMenu();
                 driver.Tap(Buttons.A);
                 driver.Until(() => driver.Top == "GameplaySettingsScreen");
                 for (int i = 0; i < 3; i++)
