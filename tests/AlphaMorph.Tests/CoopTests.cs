@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Linq;
 using System.Reflection;
 using AlphaMorph.Gameplay;
 using AlphaMorph.Ships;
@@ -90,9 +91,6 @@ namespace AlphaMorph.Tests
                     }
                     Assert.NotSame(players[0].Camera, players[1].Camera);
 
-                    // Same tag: no friendly fire.
-                    Assert.Equal(one.Tag, two.Tag);
-
                     // Each pad turns only its own ship's nose (the bank from turning eases out on its own).
                     Vector3 oneAt = Nose(one), twoAt = Nose(two);
                     Steer(driver, driver.One);
@@ -102,6 +100,16 @@ namespace AlphaMorph.Tests
                     Steer(driver, driver.Two);
                     Assert.True(Vector3.Distance(twoAt, Nose(two)) > 0.05f);
                     Assert.True(Vector3.Distance(oneAt, Nose(one)) < 0.001f);
+
+                    // Player one's missiles home on an enemy ship, never on player two's Alpha nearer to them.
+                    GameplayTests.ClearScenery();
+                    two.Position = one.Position + new Vector3(0, 150, 0);
+                    GameplayTests.AddGrunt(driver.Game.GameStateManager.GamePlayManager, Nose(one) * 600);
+                    driver.Tap(Buttons.RightShoulder, driver.One);
+                    var missiles = GameplayTests.Entities().OfType<WeaponSystem.Missile>().ToList();
+                    Assert.NotEmpty(missiles);
+                    foreach (var missile in missiles)
+                        Assert.IsAssignableFrom<Grunt>(GameplayTests.Field(missile, "homingTarget"));
 
                     // Back opens no morph screen.
                     driver.Tap(Buttons.Back, driver.One);

@@ -20,12 +20,12 @@ namespace AlphaMorph.Tests
     /// </summary>
     public class GameplayTests
     {
-        static List<DynamicGameEntity> Entities()
+        internal static List<DynamicGameEntity> Entities()
         {
             return (List<DynamicGameEntity>)typeof(GamePlayManager).GetField("dynamicGameEntities", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
         }
 
-        static object Field(object owner, string name)
+        internal static object Field(object owner, string name)
         {
             for (var type = owner.GetType(); type != null; type = type.BaseType)
             {
@@ -64,7 +64,7 @@ namespace AlphaMorph.Tests
         }
 
         /// <summary>Takes the stage's asteroids and debris out, so that only what a test places is near.</summary>
-        static void ClearScenery()
+        internal static void ClearScenery()
         {
             foreach (DynamicGameEntity entity in Entities().Where(e => e is Asteroid || e is Debris))
                 entity.Tombstoned = true;
@@ -76,7 +76,7 @@ namespace AlphaMorph.Tests
         }
 
         /// <summary>Adds a grunt at the given offset from the Alpha, flying at it, as the stage's spawner does.</summary>
-        static Grunt AddGrunt(GamePlayManager gamePlay, Vector3 offset)
+        internal static Grunt AddGrunt(GamePlayManager gamePlay, Vector3 offset)
         {
             ShipSettings settings = Enemies(gamePlay).gruntSettings;
             Vector3 position = gamePlay.Alphas[0].Position + offset;
@@ -210,7 +210,7 @@ namespace AlphaMorph.Tests
                 driver.Frames(1);
                 Assert.True(repulsar.BoundingSphere.Radius > radius, "the ball of lightning grows");
                 Assert.Same(alpha, Field(beside, "stunner"));
-                Assert.Equal(alpha.Position, ((GameLibrary.Lightning.LightningBolt)Field(beside, "stunTether")).Destination);
+                Assert.Equal(alpha.Position, Field(Field(beside, "stunTether"), "destination"));
 
                 float energy = alpha.Energy;
                 driver.One.RightTrigger = 1;

@@ -70,9 +70,6 @@ namespace AlphaMorph.Tests
         [Fact]
         public void OptionsCycleDifficultyAndSetTheVolumesAndBReturnsToTheMainMenu()
         {
-            Globals.difficultySetting = Globals.difficultySettings.GrimDetermination;
-            Globals.musicVolume = 0.9f;
-            Globals.sfxVolume = AudioEngine.Volume.Medium;
             using (var driver = new GameDriver())
             {
                 driver.ToMainMenu();
@@ -108,9 +105,6 @@ namespace AlphaMorph.Tests
         [Fact]
         public void GameSettingsAreAppliedToTheShipThatTheStoryScreenLaunches()
         {
-            Globals.gameType = Globals.GameType.SINGLE_PLAYER;
-            Globals.tutorialsEnabled = false;
-            Globals.difficultySetting = Globals.difficultySettings.GrimDetermination;
             using (var driver = new GameDriver())
             {
                 driver.ToMainMenu();
@@ -266,7 +260,6 @@ namespace AlphaMorph.Tests
         [Fact]
         public void LobbyJoinsReadiesAndLaunchesWithTheJoinedPlayers()
         {
-            Globals.gameType = Globals.GameType.SINGLE_PLAYER;
             using (var driver = new GameDriver(pads: 2))
             {
                 driver.ToMainMenu();
