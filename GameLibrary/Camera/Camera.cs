@@ -13,19 +13,19 @@ namespace GameLibrary.Camera
     {
         #region Constants
 
-        private const float FieldOfView = MathHelper.PiOver4;
-        private const float NearPlane = 1.0f;
-        private const float FarPlane = 10000.0f;
+        private const float FIELD_OF_VIEW = MathHelper.PiOver4;
+        private const float NEAR_PLANE = 1.0f;
+        private const float FAR_PLANE = 10000.0f;
 
-        private const float TargetingFieldOfView = MathHelper.Pi / 12.0f;
-        private const float TargetingFarPlane = 3000.0f;
+        private const float TARGETING_FIELD_OF_VIEW = MathHelper.Pi / 12.0f;
+        private const float TARGETING_FAR_PLANE = 3000.0f;
 
         #endregion
 
         #region Variables
 
         private static readonly Matrix targetingProjectionMatrix =
-            Matrix.CreatePerspectiveFieldOfView(TargetingFieldOfView, 1.0f, NearPlane, TargetingFarPlane);
+            Matrix.CreatePerspectiveFieldOfView(TARGETING_FIELD_OF_VIEW, 1.0f, NEAR_PLANE, TARGETING_FAR_PLANE);
 
         private Vector3 position;
         private Vector3 target;
@@ -48,14 +48,12 @@ namespace GameLibrary.Camera
         /// <summary>World-space point the camera looks at.</summary>
         public Vector3 Target
         {
-            get { return target; }
             set { target = value; }
         }
 
         /// <summary>Up direction used when the view is rebuilt.</summary>
         public Vector3 Up
         {
-            get { return up; }
             set { up = value; }
         }
 
@@ -63,7 +61,6 @@ namespace GameLibrary.Camera
         public Vector3 Offset
         {
             get { return offset; }
-            set { offset = value; }
         }
 
         /// <summary>View matrix built by the last Update (or the constructor).</summary>
@@ -121,7 +118,7 @@ namespace GameLibrary.Camera
             }
 
             float aspectRatio = (width > 0 && height > 0) ? (float)width / height : 1.0f;
-            projection = Matrix.CreatePerspectiveFieldOfView(FieldOfView, aspectRatio, NearPlane, FarPlane);
+            projection = Matrix.CreatePerspectiveFieldOfView(FIELD_OF_VIEW, aspectRatio, NEAR_PLANE, FAR_PLANE);
 
             RebuildView();
         }

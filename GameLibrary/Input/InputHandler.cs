@@ -15,7 +15,6 @@ namespace GameLibrary.Input
         /// <summary>Analog controls that are read as held buttons.</summary>
         public enum ControllerButtons
         {
-            LeftTrigger,
             RightTrigger
         }
 
@@ -24,17 +23,17 @@ namespace GameLibrary.Input
         #region Constants
 
         /// <summary>Four pads, one per PlayerIndex.</summary>
-        private const int MaxPads = 4;
+        private const int MAXIMUM_PADS = 4;
 
         /// <summary>How far a trigger must be pulled (0..1) to count as held.</summary>
-        private const float TriggerThreshold = 0.5f;
+        private const float TRIGGER_THRESHOLD = 0.5f;
 
         #endregion
 
         #region Variables
 
-        private readonly GamePadState[] currentGamePadStates = new GamePadState[MaxPads];
-        private readonly GamePadState[] lastGamePadStates = new GamePadState[MaxPads];
+        private readonly GamePadState[] currentGamePadStates = new GamePadState[MAXIMUM_PADS];
+        private readonly GamePadState[] lastGamePadStates = new GamePadState[MAXIMUM_PADS];
         private KeyboardState currentKeyboardState;
         private KeyboardState lastKeyboardState;
 
@@ -55,7 +54,7 @@ namespace GameLibrary.Input
         public InputHandler(Game game)
             : base(game)
         {
-            for (int i = 0; i < MaxPads; i++)
+            for (int i = 0; i < MAXIMUM_PADS; i++)
             {
                 currentGamePadStates[i] = GamePadState.Default;
                 lastGamePadStates[i] = GamePadState.Default;
@@ -78,7 +77,7 @@ namespace GameLibrary.Input
         /// </summary>
         public override void Update(GameTime gameTime)
         {
-            for (int i = 0; i < MaxPads; i++)
+            for (int i = 0; i < MAXIMUM_PADS; i++)
             {
                 lastGamePadStates[i] = currentGamePadStates[i];
                 currentGamePadStates[i] = GamePad.GetState((PlayerIndex)i);
@@ -114,7 +113,7 @@ namespace GameLibrary.Input
                 return IsNewButtonPress(button, (int)playerIndex);
             }
 
-            for (int i = 0; i < MaxPads; i++)
+            for (int i = 0; i < MAXIMUM_PADS; i++)
             {
                 if (IsNewButtonPress(button, i))
                 {
@@ -138,7 +137,7 @@ namespace GameLibrary.Input
                 return currentGamePadStates[(int)playerIndex].IsButtonDown(button);
             }
 
-            for (int i = 0; i < MaxPads; i++)
+            for (int i = 0; i < MAXIMUM_PADS; i++)
             {
                 if (currentGamePadStates[i].IsButtonDown(button))
                 {
@@ -162,7 +161,7 @@ namespace GameLibrary.Input
         }
 
         /// <summary>
-        /// True if the trigger on the given pad is pulled past TriggerThreshold.
+        /// True if the trigger on the given pad is pulled past TRIGGER_THRESHOLD.
         /// </summary>
         public bool ControllerButtonHeldDown(int pad, ControllerButtons button)
         {
@@ -170,10 +169,8 @@ namespace GameLibrary.Input
 
             switch (button)
             {
-                case ControllerButtons.LeftTrigger:
-                    return triggers.Left > TriggerThreshold;
                 case ControllerButtons.RightTrigger:
-                    return triggers.Right > TriggerThreshold;
+                    return triggers.Right > TRIGGER_THRESHOLD;
                 default:
                     return false;
             }

@@ -14,15 +14,12 @@ namespace GameLibrary.Lightning
         #region Nested types
 
         /// <summary>
-        /// Number of bolts; the value is the count. Six point at the faces of a cube, Eight at its
-        /// corners, Fourteen at both, TwentySix also at its edges.
+        /// Number of bolts; the value is the count. Fourteen point at the faces and the corners of a
+        /// cube.
         /// </summary>
         public enum BoltCount
         {
-            Six = 6,
-            Eight = 8,
-            Fourteen = 14,
-            TwentySix = 26
+            Fourteen = 14
         }
 
         #endregion
@@ -30,7 +27,7 @@ namespace GameLibrary.Lightning
         #region Constants
 
         /// <summary>How far (relative to a unit direction) a bolt may wander from its base direction.</summary>
-        private const float Wander = 0.35f;
+        private const float WANDER = 0.35f;
 
         #endregion
 
@@ -91,10 +88,7 @@ namespace GameLibrary.Lightning
                         bool use;
                         switch (count)
                         {
-                            case BoltCount.Six: use = nonZero == 1; break;
-                            case BoltCount.Eight: use = nonZero == 3; break;
                             case BoltCount.Fourteen: use = nonZero == 1 || nonZero == 3; break;
-                            case BoltCount.TwentySix: use = nonZero >= 1; break;
                             default: throw new ArgumentOutOfRangeException("count");
                         }
 
@@ -139,7 +133,7 @@ namespace GameLibrary.Lightning
                 Vector3 jitter = new Vector3(
                     (float)(random.NextDouble() * 2.0 - 1.0),
                     (float)(random.NextDouble() * 2.0 - 1.0),
-                    (float)(random.NextDouble() * 2.0 - 1.0)) * Wander;
+                    (float)(random.NextDouble() * 2.0 - 1.0)) * WANDER;
                 Vector3 direction = baseDirections[i] + jitter;
                 directions[i] = direction.LengthSquared() > 1e-6f ? Vector3.Normalize(direction) : baseDirections[i];
                 AimBolt(i);

@@ -34,11 +34,11 @@ namespace GameLibrary.Lightning
 
         #region Constants
 
-        private const int AcCurLevels = 5;
-        private const int MaxForkDepth = 2;
-        private const float TaperedEndWidth = 0.25f;
-        private const float ForkWidthScale = 0.5f;
-        private const float ForkFade = 0.6f;
+        private const int ALTERNATING_CURRENT_LEVELS = 5;
+        private const int MAXIMUM_FORK_DEPTH = 2;
+        private const float TAPERED_END_WIDTH = 0.25f;
+        private const float FORK_WIDTH_SCALE = 0.5f;
+        private const float FORK_FADE = 0.6f;
 
         #endregion
 
@@ -62,14 +62,12 @@ namespace GameLibrary.Lightning
         /// <summary>Start point of the bolt.</summary>
         public Vector3 Source
         {
-            get { return source; }
             set { source = value; }
         }
 
         /// <summary>End point of the bolt.</summary>
         public Vector3 Destination
         {
-            get { return destination; }
             set { destination = value; }
         }
 
@@ -150,7 +148,7 @@ namespace GameLibrary.Lightning
                         Subdivide(descriptor.ForkChance);
                         break;
                     case LightningOption.AcCur:
-                        for (int level = 0; level < AcCurLevels; level++)
+                        for (int level = 0; level < ALTERNATING_CURRENT_LEVELS; level++)
                             Subdivide(0.0f);
                         break;
                 }
@@ -180,7 +178,7 @@ namespace GameLibrary.Lightning
                 scratch.Add(new Segment(segment.Start, middle, segment.Depth));
                 scratch.Add(new Segment(middle, segment.End, segment.Depth));
 
-                if (segment.Depth < MaxForkDepth && random.NextDouble() < forkChance)
+                if (segment.Depth < MAXIMUM_FORK_DEPTH && random.NextDouble() < forkChance)
                 {
                     Vector3 half = middle - segment.Start;
                     float halfLength = half.Length();
@@ -258,13 +256,13 @@ namespace GameLibrary.Lightning
                 Vector3 start = ToWorld(segment.Start, axisX, axisY, axisZ, length);
                 Vector3 end = ToWorld(segment.End, axisX, axisY, axisZ, length);
 
-                float fade = (float)Math.Pow(ForkFade, segment.Depth);
+                float fade = (float)Math.Pow(FORK_FADE, segment.Depth);
                 Color core = descriptor.InteriorColor * fade;
                 Color glow = descriptor.ExteriorColor * fade;
 
                 buffer.AddLine(start, core, end, core);
 
-                float depthScale = (float)Math.Pow(ForkWidthScale, segment.Depth);
+                float depthScale = (float)Math.Pow(FORK_WIDTH_SCALE, segment.Depth);
                 float startWidth = WidthAt(segment.Start.X) * depthScale;
                 float endWidth = WidthAt(segment.End.X) * depthScale;
                 if (startWidth <= 0.0f && endWidth <= 0.0f)
@@ -294,7 +292,7 @@ namespace GameLibrary.Lightning
                 return descriptor.BaseWidth;
 
             float t = MathHelper.Clamp(along, 0.0f, 1.0f);
-            return descriptor.BaseWidth * MathHelper.Lerp(1.0f, TaperedEndWidth, t);
+            return descriptor.BaseWidth * MathHelper.Lerp(1.0f, TAPERED_END_WIDTH, t);
         }
 
         #endregion
