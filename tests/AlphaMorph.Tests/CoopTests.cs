@@ -37,13 +37,6 @@ namespace AlphaMorph.Tests
             driver.Until(() => driver.State == GameStateManager.GameState.GAME);
         }
 
-        /// <summary>The lobby's choices outlive the game (static); later tests start from single player.</summary>
-        static void Restore()
-        {
-            Globals.gameType = Globals.GameType.SINGLE_PLAYER;
-            System.Array.Clear(Globals.playerActive);
-        }
-
         static IList Tutorials(GameDriver driver)
         {
             object tutorialSystem = typeof(GameStateManager).GetField("tutorialSystem", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(driver.Game.GameStateManager);
@@ -68,59 +61,52 @@ namespace AlphaMorph.Tests
         {
             using (var driver = new GameDriver(2))
             {
-                try
+                ToCoopGame(driver);
+                // The stage's opening message is not shown, though messages were turned on in the settings.
+                Assert.Empty(Tutorials(driver));
+                var players = driver.Game.GameStateManager.GamePlayManager.Players;
+                Assert.Equal(2, players.Count);
+                Assert.Equal(2, driver.Game.GameStateManager.GamePlayManager.Alphas.Count);
+                Alpha one = players[0].PlayerShip, two = players[1].PlayerShip;
+                Assert.Equal(new[] { PlayerIndex.One, PlayerIndex.Two }, new[] { one.PlayerIndex, two.PlayerIndex });
+
+                // Top and bottom halves of the 1280x720 screen, each with its own HUD, render target and a camera of that shape.
+                var halves = new[] { new Rectangle(0, 0, 1280, 360), new Rectangle(0, 360, 1280, 360) };
+                for (int i = 0; i < 2; i++)
                 {
-                    ToCoopGame(driver);
-                    // The stage's opening message is not shown, though messages were turned on in the settings.
-                    Assert.Empty(Tutorials(driver));
-                    var players = driver.Game.GameStateManager.GamePlayManager.Players;
-                    Assert.Equal(2, players.Count);
-                    Assert.Equal(2, driver.Game.GameStateManager.GamePlayManager.Alphas.Count);
-                    Alpha one = players[0].PlayerShip, two = players[1].PlayerShip;
-                    Assert.Equal(new[] { PlayerIndex.One, PlayerIndex.Two }, new[] { one.PlayerIndex, two.PlayerIndex });
-
-                    // Top and bottom halves of the 1280x720 screen, each with its own HUD, render target and a camera of that shape.
-                    var halves = new[] { new Rectangle(0, 0, 1280, 360), new Rectangle(0, 360, 1280, 360) };
-                    for (int i = 0; i < 2; i++)
-                    {
-                        Assert.Equal(halves[i], players[i].PlayerViewport.Bounds);
-                        Assert.Equal(halves[i], players[i].Hud.Viewport.Bounds);
-                        Assert.Equal(new Point(1280, 360), new Point(players[i].RenderTarget.Width, players[i].RenderTarget.Height));
-                        Matrix projection = players[i].Camera.Projection;
-                        Assert.Equal(1280f / 360f, projection.M22 / projection.M11, 3);
-                    }
-                    Assert.NotSame(players[0].Camera, players[1].Camera);
-
-                    // Each pad turns only its own ship's nose (the bank from turning eases out on its own).
-                    Vector3 oneAt = Nose(one), twoAt = Nose(two);
-                    Steer(driver, driver.One);
-                    Assert.True(Vector3.Distance(oneAt, Nose(one)) > 0.05f);
-                    Assert.True(Vector3.Distance(twoAt, Nose(two)) < 0.001f);
-                    oneAt = Nose(one);
-                    Steer(driver, driver.Two);
-                    Assert.True(Vector3.Distance(twoAt, Nose(two)) > 0.05f);
-                    Assert.True(Vector3.Distance(oneAt, Nose(one)) < 0.001f);
-
-                    // Player one's missiles home on an enemy ship, never on player two's Alpha nearer to them.
-                    GameplayTests.ClearScenery();
-                    two.Position = one.Position + new Vector3(0, 150, 0);
-                    GameplayTests.AddGrunt(driver.Game.GameStateManager.GamePlayManager, Nose(one) * 600);
-                    driver.Tap(Buttons.RightShoulder, driver.One);
-                    var missiles = GameplayTests.Entities().OfType<WeaponSystem.Missile>().ToList();
-                    Assert.NotEmpty(missiles);
-                    foreach (var missile in missiles)
-                        Assert.IsAssignableFrom<Grunt>(GameplayTests.Field(missile, "homingTarget"));
-
-                    // Back opens no morph screen.
-                    driver.Tap(Buttons.Back, driver.One);
-                    driver.Tap(Buttons.Back, driver.Two);
-                    Assert.Equal(GameStateManager.GameState.GAME, driver.State);
-                    Assert.Null(driver.Top);
+                    Assert.Equal(halves[i], players[i].PlayerViewport.Bounds);
+                    Assert.Equal(halves[i], players[i].Hud.Viewport.Bounds);
+                    Assert.Equal(new Point(1280, 360), new Point(players[i].RenderTarget.Width, players[i].RenderTarget.Height));
+                    Matrix projection = players[i].Camera.Projection;
+                    Assert.Equal(1280f / 360f, projection.M22 / projection.M11, 3);
                 }
-                finally
-                {
-                    Restore();
-                }
+                Assert.NotSame(players[0].Camera, players[1].Camera);
+
+                // Each pad turns only its own ship's nose (the bank from turning eases out on its own).
+                Vector3 oneAt = Nose(one), twoAt = Nose(two);
+                Steer(driver, driver.One);
+                Assert.True(Vector3.Distance(oneAt, Nose(one)) > 0.05f);
+                Assert.True(Vector3.Distance(twoAt, Nose(two)) < 0.001f);
+                oneAt = Nose(one);
+                Steer(driver, driver.Two);
+                Assert.True(Vector3.Distance(twoAt, Nose(two)) > 0.05f);
+                Assert.True(Vector3.Distance(oneAt, Nose(one)) < 0.001f);
+
+                // Player one's missiles home on an enemy ship, never on player two's Alpha nearer to them.
+                GameplayTests.ClearScenery();
+                two.Position = one.Position + new Vector3(0, 150, 0);
+                GameplayTests.AddGrunt(driver.Game.GameStateManager.GamePlayManager, Nose(one) * 600);
+                driver.Tap(Buttons.RightShoulder, driver.One);
+                var missiles = GameplayTests.Entities().OfType<WeaponSystem.Missile>().ToList();
+                Assert.NotEmpty(missiles);
+                foreach (var missile in missiles)
+                    Assert.IsAssignableFrom<Grunt>(GameplayTests.Field(missile, "homingTarget"));
+
+                // Back opens no morph screen.
+                driver.Tap(Buttons.Back, driver.One);
+                driver.Tap(Buttons.Back, driver.Two);
+                Assert.Equal(GameStateManager.GameState.GAME, driver.State);
+                Assert.Null(driver.Top);
             }
         }
 
@@ -135,26 +121,19 @@ namespace AlphaMorph.Tests
         {
             using (var driver = new GameDriver(2))
             {
-                try
-                {
-                    ToCoopGame(driver);
-                    var players = driver.Game.GameStateManager.GamePlayManager.Players;
-                    ToCap(players[0].PlayerShip);
-                    driver.Frames(2);
-                    Assert.Equal(StageState.IDLE, GamePlayManager.stageState);
+                ToCoopGame(driver);
+                var players = driver.Game.GameStateManager.GamePlayManager.Players;
+                ToCap(players[0].PlayerShip);
+                driver.Frames(2);
+                Assert.Equal(StageState.IDLE, GamePlayManager.stageState);
 
-                    // Player two on stage 0's baseline with no energy left.
-                    players[1].PlayerShip.Energy = 0;
-                    driver.Frames(1);
-                    Assert.Equal(StageState.WORMHOLE_OPENING, GamePlayManager.stageState);
+                // Player two on stage 0's baseline with no energy left.
+                players[1].PlayerShip.Energy = 0;
+                driver.Frames(1);
+                Assert.Equal(StageState.WORMHOLE_OPENING, GamePlayManager.stageState);
 
-                    ToCap(players[1].PlayerShip);
-                    driver.Until(() => GamePlayManager.stageState == StageState.GATEWAY_OPENING, 30);
-                }
-                finally
-                {
-                    Restore();
-                }
+                ToCap(players[1].PlayerShip);
+                driver.Until(() => GamePlayManager.stageState == StageState.GATEWAY_OPENING, 30);
             }
         }
     }

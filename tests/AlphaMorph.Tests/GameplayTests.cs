@@ -375,37 +375,30 @@ namespace AlphaMorph.Tests
         {
             using (var driver = new GameDriver())
             {
-                try
-                {
-                    var gamePlay = ToGame(driver, messages: true);
-                    Assert.Contains("LEVEL BEGINNING", Messages(driver));
-                    Alpha alpha = gamePlay.Alphas[0];
-                    Player player = gamePlay.Players[0];
-                    ClearScenery();
-                    driver.Tap(Buttons.DPadRight);
-                    Assert.Contains("LASER SYSTEM UPGRADED", Messages(driver));
-                    EnergyDisk disk = player.Hud.EnergyDisk;
-                    Assert.Equal(alpha.Energy / alpha.MaxEnergy, disk.EnergyPercentFull);
-                    Assert.Equal(2, disk.LaserRank);
-                    Assert.Equal(Color.Red, disk.MorphSystem);
+                var gamePlay = ToGame(driver, messages: true);
+                Assert.Contains("LEVEL BEGINNING", Messages(driver));
+                Alpha alpha = gamePlay.Alphas[0];
+                Player player = gamePlay.Players[0];
+                ClearScenery();
+                driver.Tap(Buttons.DPadRight);
+                Assert.Contains("LASER SYSTEM UPGRADED", Messages(driver));
+                EnergyDisk disk = player.Hud.EnergyDisk;
+                Assert.Equal(alpha.Energy / alpha.MaxEnergy, disk.EnergyPercentFull);
+                Assert.Equal(2, disk.LaserRank);
+                Assert.Equal(Color.Red, disk.MorphSystem);
 
-                    Grunt grunt = AddGrunt(gamePlay, Nose(alpha) * 300);
-                    driver.Tap(Buttons.RightStick);
-                    var radar = ((Microsoft.Xna.Framework.Graphics.RenderTarget2D[])Field(gamePlay, "radarRenderTarget"))[0];
-                    Assert.Same(radar, Field(player.Hud.Radar, "radarImage"));
-                    var pixels = new Color[radar.Width * radar.Height];
-                    radar.GetData(pixels);
-                    Assert.Contains(new Color(255, 64, 64), pixels);
+                Grunt grunt = AddGrunt(gamePlay, Nose(alpha) * 300);
+                driver.Tap(Buttons.RightStick);
+                var radar = ((Microsoft.Xna.Framework.Graphics.RenderTarget2D[])Field(gamePlay, "radarRenderTarget"))[0];
+                Assert.Same(radar, Field(player.Hud.Radar, "radarImage"));
+                var pixels = new Color[radar.Width * radar.Height];
+                radar.GetData(pixels);
+                Assert.Contains(new Color(255, 64, 64), pixels);
 
-                    Assert.Same(grunt, Field(alpha, "currentTarget"));
-                    Assert.Equal(Color.White, Field(player.Hud, "reticleColour"));
-                    Vector3 onScreen = driver.Game.GraphicsDevice.Viewport.Project(grunt.Position, player.Camera.Projection, player.Camera.View, Matrix.Identity);
-                    Assert.True(Vector3.Distance(onScreen, (Vector3)Field(player.Hud, "reticleLocation")) < 1, "the reticle sits on the target");
-                }
-                finally
-                {
-                    Globals.tutorialsEnabled = false;
-                }
+                Assert.Same(grunt, Field(alpha, "currentTarget"));
+                Assert.Equal(Color.White, Field(player.Hud, "reticleColour"));
+                Vector3 onScreen = driver.Game.GraphicsDevice.Viewport.Project(grunt.Position, player.Camera.Projection, player.Camera.View, Matrix.Identity);
+                Assert.True(Vector3.Distance(onScreen, (Vector3)Field(player.Hud, "reticleLocation")) < 1, "the reticle sits on the target");
             }
         }
 
