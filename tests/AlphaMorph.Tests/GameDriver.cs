@@ -33,6 +33,8 @@ namespace AlphaMorph.Tests
             Globals.musicVolume = .9f;
             Globals.sfxVolume = GameLibrary.Audio.AudioEngine.Volume.Medium;
             Game = new AlphaMorphGame();
+            // Each test frame is exactly one update, whatever the machine's speed.
+            Game.MaxElapsedTime = Game.TargetElapsedTime;
             One = new VirtualGamePad();
             if (pads > 1)
                 Two = new VirtualGamePad();

@@ -319,7 +319,9 @@ namespace AlphaMorph.Tests
 
                 Grunt spawned = null, launched = null;
                 bool gruntAttacked = false, blasterFired = false;
-                for (int frame = 0; frame < 80 && !(gruntAttacked && launched != null && blasterFired && rusher.IsShattered); frame++)
+                // A manager's first grunt comes 2 s (120 frames) after it starts, the carrier's from here;
+                // the stage's grunt then closes to attack.
+                for (int frame = 0; frame < 300 && !(gruntAttacked && launched != null && blasterFired && rusher.IsShattered); frame++)
                 {
                     driver.Frames(1);
                     foreach (Grunt grunt in Entities().OfType<Grunt>())
