@@ -13,10 +13,10 @@ using static StbTrueTypeSharp.StbTrueType;
 
 static unsafe class Program
 {
-    const string Ns = "Microsoft.Xna.Framework.Content.";
-    const string Xna = ", Microsoft.Xna.Framework, Version=4.0.0.0, Culture=neutral, PublicKeyToken=842cf8be1de50553";
-    const string Corlib = ", mscorlib, Version=4.0.0.0, Culture=neutral, PublicKeyToken=b77a5c561934e089";
-    const string FontFile = "/usr/share/fonts/truetype/dejavu/DejaVuSans.ttf";
+    const string CONTENT_NAMESPACE = "Microsoft.Xna.Framework.Content.";
+    const string XNA_ASSEMBLY = ", Microsoft.Xna.Framework, Version=4.0.0.0, Culture=neutral, PublicKeyToken=842cf8be1de50553";
+    const string CORE_LIBRARY_ASSEMBLY = ", mscorlib, Version=4.0.0.0, Culture=neutral, PublicKeyToken=b77a5c561934e089";
+    const string FONT_FILE = "/usr/share/fonts/truetype/dejavu/DejaVuSans.ttf";
     static readonly CultureInfo Inv = CultureInfo.InvariantCulture;
     static string root;
     static readonly Dictionary<string, string[]> shaders = new();
@@ -70,7 +70,7 @@ static unsafe class Program
         var w = new BinaryWriter(ms, Encoding.UTF8);
         w.Write("XNBd"u8); w.Write((byte)5); w.Write((byte)0); w.Write(0); // size patched below
         w.Write7BitEncodedInt(readers.Length);
-        foreach (var r in readers) { w.Write(Ns + r); w.Write(0); }
+        foreach (var r in readers) { w.Write(CONTENT_NAMESPACE + r); w.Write(0); }
         w.Write7BitEncodedInt(shared);
         body(w);
         var bytes = ms.ToArray();
@@ -109,8 +109,8 @@ static unsafe class Program
     {
         if (font == null)
         {
-            if (!File.Exists(FontFile)) throw new FileNotFoundException("DejaVu Sans is missing: apt-get install fonts-dejavu-core", FontFile);
-            var data = File.ReadAllBytes(FontFile);
+            if (!File.Exists(FONT_FILE)) throw new FileNotFoundException("DejaVu Sans is missing: apt-get install fonts-dejavu-core", FONT_FILE);
+            var data = File.ReadAllBytes(FONT_FILE);
             font = new stbtt_fontinfo();
             stbtt_InitFont(font, (byte*)GCHandle.Alloc(data, GCHandleType.Pinned).AddrOfPinnedObject(), 0);
         }
@@ -138,9 +138,9 @@ static unsafe class Program
                 for (int x = 0; x < glyphs[i].W; x++)
                     atlas.AsSpan(((at[i].Y + y) * aw + at[i].X + x) * 4, 4).Fill(glyphs[i].A[y * glyphs[i].W + x]); // premultiplied white
 
-        string Rect = "Microsoft.Xna.Framework.Rectangle" + Xna, V3 = "Microsoft.Xna.Framework.Vector3" + Xna;
+        string Rect = "Microsoft.Xna.Framework.Rectangle" + XNA_ASSEMBLY, V3 = "Microsoft.Xna.Framework.Vector3" + XNA_ASSEMBLY;
         Xnb(name, ["SpriteFontReader", "Texture2DReader", $"ListReader`1[[{Rect}]]", "RectangleReader",
-                   $"ListReader`1[[System.Char{Corlib}]]", "CharReader", $"ListReader`1[[{V3}]]", "Vector3Reader"], 0, w =>
+                   $"ListReader`1[[System.Char{CORE_LIBRARY_ASSEMBLY}]]", "CharReader", $"ListReader`1[[{V3}]]", "Vector3Reader"], 0, w =>
         {
             w.Write7BitEncodedInt(1);
             w.Write7BitEncodedInt(2); TextureBody(w, aw, ah, atlas);

@@ -14,19 +14,19 @@ namespace VirtualControllers
     /// </summary>
     public sealed class VirtualGamePad : IDisposable
     {
-        const string Sdl = "libSDL2-2.0.so.0";
-        [DllImport(Sdl)] static extern int SDL_JoystickAttachVirtual(int type, int naxes, int nbuttons, int nhats);
-        [DllImport(Sdl)] static extern int SDL_JoystickDetachVirtual(int deviceIndex);
-        [DllImport(Sdl)] static extern IntPtr SDL_JoystickOpen(int deviceIndex);
-        [DllImport(Sdl)] static extern void SDL_JoystickClose(IntPtr joystick);
-        [DllImport(Sdl)] static extern int SDL_JoystickInstanceID(IntPtr joystick);
-        [DllImport(Sdl)] static extern int SDL_JoystickSetVirtualAxis(IntPtr joystick, int axis, short value);
-        [DllImport(Sdl)] static extern int SDL_JoystickSetVirtualButton(IntPtr joystick, int button, byte value);
-        [DllImport(Sdl)] static extern void SDL_JoystickUpdate();
-        [DllImport(Sdl)] static extern int SDL_NumJoysticks();
-        [DllImport(Sdl)] static extern int SDL_JoystickGetDeviceInstanceID(int deviceIndex);
-        [DllImport(Sdl)] static extern IntPtr SDL_JoystickFromInstanceID(int instanceId);
-        [DllImport(Sdl)] static extern IntPtr SDL_GetError();
+        const string SDL_LIBRARY = "libSDL2-2.0.so.0";
+        [DllImport(SDL_LIBRARY)] static extern int SDL_JoystickAttachVirtual(int type, int naxes, int nbuttons, int nhats);
+        [DllImport(SDL_LIBRARY)] static extern int SDL_JoystickDetachVirtual(int deviceIndex);
+        [DllImport(SDL_LIBRARY)] static extern IntPtr SDL_JoystickOpen(int deviceIndex);
+        [DllImport(SDL_LIBRARY)] static extern void SDL_JoystickClose(IntPtr joystick);
+        [DllImport(SDL_LIBRARY)] static extern int SDL_JoystickInstanceID(IntPtr joystick);
+        [DllImport(SDL_LIBRARY)] static extern int SDL_JoystickSetVirtualAxis(IntPtr joystick, int axis, short value);
+        [DllImport(SDL_LIBRARY)] static extern int SDL_JoystickSetVirtualButton(IntPtr joystick, int button, byte value);
+        [DllImport(SDL_LIBRARY)] static extern void SDL_JoystickUpdate();
+        [DllImport(SDL_LIBRARY)] static extern int SDL_NumJoysticks();
+        [DllImport(SDL_LIBRARY)] static extern int SDL_JoystickGetDeviceInstanceID(int deviceIndex);
+        [DllImport(SDL_LIBRARY)] static extern IntPtr SDL_JoystickFromInstanceID(int instanceId);
+        [DllImport(SDL_LIBRARY)] static extern IntPtr SDL_GetError();
 
         // Buttons in SDL_GameControllerButton order (A=0 ... DPAD_RIGHT=14).
         static readonly Buttons[] SdlButtons =
@@ -35,7 +35,7 @@ namespace VirtualControllers
             Buttons.LeftStick, Buttons.RightStick, Buttons.LeftShoulder, Buttons.RightShoulder,
             Buttons.DPadUp, Buttons.DPadDown, Buttons.DPadLeft, Buttons.DPadRight,
         };
-        const int LeftX = 0, LeftY = 1, RightX = 2, RightY = 3, TriggerLeft = 4, TriggerRight = 5;
+        const int LEFT_X = 0, LEFT_Y = 1, RIGHT_X = 2, RIGHT_Y = 3, TRIGGER_LEFT = 4, TRIGGER_RIGHT = 5;
 
         IntPtr joystick;
         int instanceId;
@@ -115,12 +115,12 @@ namespace VirtualControllers
             if (!IsAttached) throw new ObjectDisposedException(nameof(VirtualGamePad), "The virtual pad was disposed, or its Game was.");
             for (int i = 0; i < SdlButtons.Length; i++)
                 SDL_JoystickSetVirtualButton(joystick, i, (byte)((held & SdlButtons[i]) != 0 ? 1 : 0));
-            SDL_JoystickSetVirtualAxis(joystick, LeftX, Axis(leftStick.X));
-            SDL_JoystickSetVirtualAxis(joystick, LeftY, Axis(-leftStick.Y)); // SDL's Y is down-positive
-            SDL_JoystickSetVirtualAxis(joystick, RightX, Axis(rightStick.X));
-            SDL_JoystickSetVirtualAxis(joystick, RightY, Axis(-rightStick.Y));
-            SDL_JoystickSetVirtualAxis(joystick, TriggerLeft, Trigger(leftTrigger));
-            SDL_JoystickSetVirtualAxis(joystick, TriggerRight, Trigger(rightTrigger));
+            SDL_JoystickSetVirtualAxis(joystick, LEFT_X, Axis(leftStick.X));
+            SDL_JoystickSetVirtualAxis(joystick, LEFT_Y, Axis(-leftStick.Y)); // SDL's Y is down-positive
+            SDL_JoystickSetVirtualAxis(joystick, RIGHT_X, Axis(rightStick.X));
+            SDL_JoystickSetVirtualAxis(joystick, RIGHT_Y, Axis(-rightStick.Y));
+            SDL_JoystickSetVirtualAxis(joystick, TRIGGER_LEFT, Trigger(leftTrigger));
+            SDL_JoystickSetVirtualAxis(joystick, TRIGGER_RIGHT, Trigger(rightTrigger));
             SDL_JoystickUpdate();
         }
 
