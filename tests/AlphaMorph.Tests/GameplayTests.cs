@@ -319,8 +319,8 @@ namespace AlphaMorph.Tests
 
                 Grunt spawned = null, launched = null;
                 bool gruntAttacked = false, blasterFired = false;
-                // A manager's first grunt comes 2 s (120 frames) after it starts, the carrier's from here;
-                // the stage's grunt then closes to attack.
+                // A manager's first grunt comes 2 s (120 frames) after it starts; the carrier's manager
+                // started just above.
                 for (int frame = 0; frame < 300 && !(gruntAttacked && launched != null && blasterFired && rusher.IsShattered); frame++)
                 {
                     driver.Frames(1);
