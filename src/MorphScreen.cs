@@ -295,7 +295,7 @@ namespace AlphaMorph
             energyDifferential = (int)(maxEnergyBarHeight * (energyDifferential/player.PlayerShip.MaxEnergy));
 
             //join poll method & seperate the polling delay using a ticker
-            ticker += gameTime.ElapsedGameTime.Milliseconds;
+            ticker += (int)gameTime.ElapsedGameTime.TotalMilliseconds;
             if (ticker > CONTROLLER_DELAY)
             {
                 allowPoll = true;

@@ -137,9 +137,7 @@ namespace AlphaMorph.MenuSystem
             bool coveredByOtherScreen = false;
             bool foundPolled = false;
             
-            // ElapsedGameTime.Milliseconds is only the milliseconds part of the interval, so a
-            // frame of one second or longer adds less than its real length.
-            ticker += gameTime.ElapsedGameTime.Milliseconds;
+            ticker += (int)gameTime.ElapsedGameTime.TotalMilliseconds;
 
             while (screensToUpdate.Count > 0)
             {

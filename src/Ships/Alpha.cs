@@ -690,7 +690,6 @@ namespace AlphaMorph.Ships
             if (!booleanReference && thrusterMorphRequest != 0)
                 if (AttemptThrusterMorph(thrusterMorphRequest))
                 {
-                    eventManager.TutorialTriggered(this, new Event.TutorialEventArgs(MenuSystem.TutorialSystem.TutorialMessage.SYSTEM_UPGRADED_1, new object[] { "THRUSTER" }));
                     DisplayMorphMethod(thrusterMorphRequest, "THRUSTER", thrusterLevel >= alphaSettings.ThrusterLevelCount-1);
                         booleanReference = true;
                 }

@@ -141,9 +141,9 @@ namespace AlphaMorph.Ships
                                  Matrix.CreateTranslation(this.position);
 
             // Depth and blend states are set on every draw so settings left by earlier drawing
-            // don't carry over.
+            // don't carry over. Alpha blending lets the carrier fade out as its alpha drops.
             Globals.alphaMorph.GraphicsDevice.DepthStencilState = DepthStencilState.Default;
-            Globals.alphaMorph.GraphicsDevice.BlendState = BlendState.Opaque;
+            Globals.alphaMorph.GraphicsDevice.BlendState = BlendState.AlphaBlend;
 
             // Draw the model.
             foreach (ModelMesh mesh in model.Meshes)

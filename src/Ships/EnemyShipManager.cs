@@ -213,10 +213,9 @@ namespace AlphaMorph.Ships
             }
             finally
             {
-                // If File.Open throws, the stream is still null here and Close raises a
-                // NullReferenceException that hides the original exception. The same holds in the
-                // other four loaders.
-                gruntReadFileStream.Close();
+                // If File.Open throws, the stream is still null here and there is nothing to
+                // close. The same holds in the other four loaders.
+                gruntReadFileStream?.Close();
             }
             // The returned stream is already closed; Initialize ignores the return value.
             return gruntReadFileStream;
@@ -237,7 +236,7 @@ namespace AlphaMorph.Ships
             }
             finally
             {
-                blasterReadFileStream.Close();
+                blasterReadFileStream?.Close();
             }
         }
 
@@ -256,7 +255,7 @@ namespace AlphaMorph.Ships
             }
             finally
             {
-                rusherReadFileStream.Close();
+                rusherReadFileStream?.Close();
             }
         }
 
@@ -274,7 +273,7 @@ namespace AlphaMorph.Ships
             }
             finally
             {
-                carrierReadFileStream.Close();
+                carrierReadFileStream?.Close();
             }
         }
 
@@ -292,7 +291,7 @@ namespace AlphaMorph.Ships
             }
             finally
             {
-                juggernautReadFileStream.Close();
+                juggernautReadFileStream?.Close();
             }
         }
 

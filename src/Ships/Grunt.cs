@@ -117,10 +117,10 @@ namespace AlphaMorph.Ships
                         // Are we nearing the last target patrol point?
                         if ((this.position - pointOfRetreat).Length() < 100)
                         {
-                            AdvancePatrolPoint();
-
                             // Update break point
                             pointOfRetreat = patrolPoints[currentPatrolPoint];
+
+                            AdvancePatrolPoint();
                         }
 
                         break;

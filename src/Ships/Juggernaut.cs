@@ -146,9 +146,9 @@ namespace AlphaMorph.Ships
         {
             Matrix transformMatrix = Matrix.CreateScale(scale) * Matrix.CreateFromQuaternion(orientation) * Matrix.CreateTranslation(position);
             // SpriteBatch drawing, such as the additive explosions, leaves these states changed,
-            // so both are reset first.
+            // so both are reset first. Alpha blending lets the ship fade out as its alpha drops.
             Globals.alphaMorph.GraphicsDevice.DepthStencilState = DepthStencilState.Default;
-            Globals.alphaMorph.GraphicsDevice.BlendState = BlendState.Opaque;
+            Globals.alphaMorph.GraphicsDevice.BlendState = BlendState.AlphaBlend;
 
             foreach (ModelMesh mm in model.Meshes)
             {

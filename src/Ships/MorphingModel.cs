@@ -115,6 +115,13 @@ namespace AlphaMorph.Ships
 
 		public void Draw(Camera camera, Matrix transform, Color tint)
 		{
+			// While morphing, the morph shader blends the current level into the next by the
+			// interval.
+			if (morphState == State.MORPHING)
+			{
+				DrawByBufferMorphing(camera, transform);
+				return;
+			}
 			// Draws with the model's own effects; the loop below then sets the lighting and tint
 			// and draws the meshes a second time.
 			models[currentLevel].Draw(transform, camera.View, camera.Projection);
@@ -152,6 +159,7 @@ namespace AlphaMorph.Ships
 
 					//Setup Buffers
 					graphics.SetVertexBuffer(part.VertexBuffer);
+					graphics.Indices = part.IndexBuffer;
 
 					//Set Parameters
 					staticEffect.Parameters["World"].SetValue(transform);
@@ -168,8 +176,8 @@ namespace AlphaMorph.Ships
 					//Draw	
 					graphics.DrawIndexedPrimitives(
 						PrimitiveType.TriangleList,
-						0, 0, part.NumVertices,
-						0, part.PrimitiveCount
+						part.VertexOffset, 0, part.NumVertices,
+						part.StartIndex, part.PrimitiveCount
 					);
 				}
 			}
@@ -197,12 +205,13 @@ namespace AlphaMorph.Ships
 					//Set Vertex Buffers
 					VertexBufferBinding[] binds =
 					{ 
-						new VertexBufferBinding(part.VertexBuffer),
-						new VertexBufferBinding(part2.VertexBuffer)
+						new VertexBufferBinding(part.VertexBuffer, part.VertexOffset),
+						new VertexBufferBinding(part2.VertexBuffer, part2.VertexOffset)
 					};
 
 					// Binds the two vertex streams that the morph shader blends by Interval.
 					graphics.SetVertexBuffers(binds);
+					graphics.Indices = part.IndexBuffer;
 
 					//Set Parameters
 					morphingEffect.Parameters["World"].SetValue(transform);
@@ -211,8 +220,8 @@ namespace AlphaMorph.Ships
 					morphingEffect.Parameters["Interval"].SetValue(morphInterval);
 					morphingEffect.Parameters["Texture"].SetValue(textures[currentLevel]);
 					morphingEffect.Parameters["Texture1"].SetValue(textures[morphLevel]);
-					staticEffect.Parameters["DirectionalLight"].SetValue(directionalLight);
-					staticEffect.Parameters["AmbientLight"].SetValue(ambientLight);
+					morphingEffect.Parameters["DirectionalLight"].SetValue(directionalLight);
+					morphingEffect.Parameters["AmbientLight"].SetValue(ambientLight);
 
 					//Start Effect
 					morphingEffect.CurrentTechnique.Passes[0].Apply();
@@ -222,7 +231,7 @@ namespace AlphaMorph.Ships
 					graphics.DrawIndexedPrimitives(
 						PrimitiveType.TriangleList,
 						0, 0, part.NumVertices,
-						0, part.PrimitiveCount
+						part.StartIndex, part.PrimitiveCount
 					);
 				}
 			}

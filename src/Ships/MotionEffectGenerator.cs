@@ -178,9 +178,7 @@ namespace AlphaMorph.Ships
 
         public void Update(GameTime gameTime, bool thrusting)
         {
-            // Milliseconds is only the millisecond part of the elapsed TimeSpan, so a frame longer
-            // than one second adds less than its full time.
-            currentTime += (float)(gameTime.ElapsedGameTime.Milliseconds) / 1000.0f;
+            currentTime += (float)(gameTime.ElapsedGameTime.TotalMilliseconds) / 1000.0f;
             // The spawn centre is placed 15 frames of velocity ahead of the ship, so dust appears
             // in front and then streams past.
             position = alpha.Position + (alpha.Velocity * 15);

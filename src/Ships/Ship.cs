@@ -223,12 +223,11 @@ namespace AlphaMorph.Ships
 
         protected void MoveTowardTargetPoint(GameTime gameTime, Vector3 targetPoint)
         {
-            // This seeds a velocity from a standstill. Its size is the distance times MaxSpeed,
-            // not MaxSpeed itself. For example, a distance of 10 with a MaxSpeed of 50 gives a
-            // speed of 500, and the lerp below keeps that magnitude.
+            // This seeds a velocity of MaxSpeed toward the target from a standstill, and the lerp
+            // below keeps that magnitude.
             if (velocity.LengthSquared() == 0)
             {
-                velocity = (targetPoint - position) * shipSettings.ThrusterSystemSettings.MaxSpeed;
+                velocity = Vector3.Normalize(targetPoint - position) * shipSettings.ThrusterSystemSettings.MaxSpeed;
             }
 
             float velocityMagnitude = velocity.Length();

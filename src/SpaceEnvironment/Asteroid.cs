@@ -48,6 +48,13 @@ namespace AlphaMorph.SpaceEnvironment
             // unscaledRadius is the radius of the model itself, and radius is the size wanted in
             // the game world.
             this.unscaledRadius = modelRadius;
+            // The spin starts from the given orientation and turns each update by deltaOrientation:
+            // X about Up (yaw), Y about Right (pitch) and Z about Forward (roll), in radians.
+            yawRotation = orientation;
+            pitchRotation = rollRotation = Quaternion.Identity;
+            yawDelta = Quaternion.CreateFromAxisAngle(Vector3.Up, deltaOrientation.X);
+            pitchDelta = Quaternion.CreateFromAxisAngle(Vector3.Right, deltaOrientation.Y);
+            rollDelta = Quaternion.CreateFromAxisAngle(Vector3.Forward, deltaOrientation.Z);
             
             // initialize the asteroids
             Initialize();

@@ -129,9 +129,9 @@ namespace AlphaMorph.SpaceEnvironment
             asteroidVelocity = random.Next((int)parameters.asteroidFactoryMinVelocity,
                 (int)parameters.asteroidFactoryMaxVelocity);
 
-            // The inward direction is rotated once more by the spawn yaw and pitch before scaling.
-            return Vector3.Transform(velocity, Quaternion.CreateFromYawPitchRoll(
-                (float)yawAngle, (float)pitchAngle, 0)) * asteroidVelocity;
+            // The position already came from the spawn yaw and pitch, so the inward direction
+            // only needs scaling.
+            return velocity * asteroidVelocity;
 
         }
     }

@@ -74,9 +74,8 @@ namespace AlphaMorph.SpaceEnvironment
 				pass.Apply();
 				Globals.alphaMorph.GraphicsDevice.SetVertexBuffer(centroidVertexBuffer);
 				Globals.alphaMorph.GraphicsDevice.Indices = centroidIndexBuffer;
-				// The primitive count is computed from vertex count, 2601 / 4 / 3 = 216 triangles,
-				// not from the 5000 triangles the indices describe.
-				Globals.alphaMorph.GraphicsDevice.DrawIndexedPrimitives(PrimitiveType.TriangleList, 0, 0, centroidVertexBuffer.VertexCount, 0, centroidVertexBuffer.VertexCount / 4 / 3);
+				// Every three indices make one triangle: 15000 indices give 5000 triangles.
+				Globals.alphaMorph.GraphicsDevice.DrawIndexedPrimitives(PrimitiveType.TriangleList, 0, 0, centroidVertexBuffer.VertexCount, 0, centroidIndexBuffer.IndexCount / 3);
 			}
 
 		}
@@ -97,9 +96,8 @@ namespace AlphaMorph.SpaceEnvironment
 		private void CopyToBuffers(VertexPositionNormalTexture[] vertices, int[] indices)
         {
 
-			// Buffer size is given in bytes: vertex count times the stride of
-			// VertexPositionNormalTexture.
-			centroidVertexBuffer = new VertexBuffer(Globals.alphaMorph.GraphicsDevice, centroidVertexDeclaration, vertices.Length * VertexPositionNormalTexture.VertexDeclaration.VertexStride, BufferUsage.WriteOnly);
+			// Buffer size is given as a vertex count.
+			centroidVertexBuffer = new VertexBuffer(Globals.alphaMorph.GraphicsDevice, centroidVertexDeclaration, vertices.Length, BufferUsage.WriteOnly);
 			centroidVertexBuffer.SetData(vertices);
 
 			// 32-bit indices are needed here since XNA 16-bit indices would suffice only up to

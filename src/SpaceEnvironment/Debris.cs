@@ -39,7 +39,10 @@ namespace AlphaMorph.SpaceEnvironment
             position = location;
             orientation = rotation;
 
-            // create the yaw, pitch and roll delta quaternions for the object
+            // create the yaw, pitch and roll delta quaternions for the object, turning from the
+            // given rotation
+            yawRotation = rotation;
+            pitchRotation = rollRotation = Quaternion.Identity;
             yawDelta = Quaternion.CreateFromAxisAngle(Vector3.Up, deltaOrientation.X);
             // The X component is a per-step turn about Up (yaw), Y about Right (pitch) and Z about
             // Forward (roll). All three are in radians.

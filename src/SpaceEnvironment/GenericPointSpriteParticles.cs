@@ -49,26 +49,23 @@ namespace AlphaMorph.SpaceEnvironment
 
             public static bool operator !=(VertexParticle left, VertexParticle right)
             {
-                // Equality compares hash codes only, so two different vertices with matching
-                // hashes count as equal.
-                return left.GetHashCode() != right.GetHashCode();
+                return !(left == right);
             }
 
             public static bool operator ==(VertexParticle left, VertexParticle right)
             {
-                return left.GetHashCode() == right.GetHashCode();
+                return left.Position == right.Position && left.Color == right.Color && left.Data == right.Data;
             }
 
             public override bool Equals(object obj)
             {
-                // The cast throws if obj is not a VertexParticle.
-                return this == (VertexParticle)obj;
+                return obj is VertexParticle && this == (VertexParticle)obj;
             }
 
             public override int GetHashCode()
             {
                 // Combining with OR sets more bits with each field, so unequal vertices often
-                // share a hash.
+                // share a hash; equality compares the fields themselves.
                 return Position.GetHashCode() | Color.GetHashCode() | Data.GetHashCode();
             }
 
@@ -172,7 +169,7 @@ namespace AlphaMorph.SpaceEnvironment
             Rotate(axis, angle);
             Vector3 transformedAxis = Vector3.Transform(axis, Matrix.CreateFromQuaternion(myRotation));
             Quaternion quat = Quaternion.CreateFromAxisAngle(transformedAxis, angle);
-            myPosition = Vector3.Transform(target - myPosition, Matrix.CreateFromQuaternion(quat));
+            myPosition = target + Vector3.Transform(myPosition - target, Matrix.CreateFromQuaternion(quat));
         }
 
         public void LoadContent()
@@ -268,17 +265,17 @@ namespace AlphaMorph.SpaceEnvironment
 
                 // Big sets are drawn in three batches of Length/3 vertices, starting at 0,
                 // Length/3 and 2·Length/3. LineList draws count as a number of lines, two vertices
-                // each, so the counts given are worth checking against the array length.
+                // each, so each batch is Length/6 lines.
                 if (m_sprites.Length >= 15000)
                 {
                     myDevice.DrawUserPrimitives<VertexParticle>(PrimitiveType.LineList, m_sprites, 0,
-                        m_sprites.Length / 3);
+                        m_sprites.Length / 6);
 
                     myDevice.DrawUserPrimitives<VertexParticle>(PrimitiveType.LineList, m_sprites, m_sprites.Length / 3,
-                        m_sprites.Length / 3);
+                        m_sprites.Length / 6);
 
                     myDevice.DrawUserPrimitives<VertexParticle>(PrimitiveType.LineList, m_sprites, 2 * m_sprites.Length / 3,
-                        m_sprites.Length / 3);
+                        m_sprites.Length / 6);
                 }
                 else
                 {

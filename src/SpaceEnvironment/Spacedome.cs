@@ -66,7 +66,7 @@ namespace AlphaMorph.SpaceEnvironment
                pass.Apply();
                Globals.alphaMorph.GraphicsDevice.Indices = spaceIndexBuffer;
                Globals.alphaMorph.GraphicsDevice.SetVertexBuffer(spaceVertexBuffer);
-               Globals.alphaMorph.GraphicsDevice.DrawIndexedPrimitives(PrimitiveType.TriangleList, 0, 0, spaceVertexBuffer.VertexCount, 0, spaceVertexBuffer.VertexCount / 3);
+               Globals.alphaMorph.GraphicsDevice.DrawIndexedPrimitives(PrimitiveType.TriangleList, 0, 0, spaceVertexBuffer.VertexCount, 0, spaceIndexBuffer.IndexCount / 3);
            }
        }
 

@@ -49,9 +49,9 @@ namespace AlphaMorph.Stage
             /// Vertex size in bytes.
             /// </summary>
             public static int SizeInBytes { get { return 7 * sizeof(float); } }
-            public static bool operator !=(VertexParticle left, VertexParticle right) { return (left.GetHashCode() != right.GetHashCode()); }
-            public static bool operator ==(VertexParticle left, VertexParticle right) { return (left.GetHashCode() == right.GetHashCode()); }
-            public override bool Equals(object obj) { return (this == (VertexParticle)obj); }
+            public static bool operator !=(VertexParticle left, VertexParticle right) { return !(left == right); }
+            public static bool operator ==(VertexParticle left, VertexParticle right) { return (left.Position == right.Position && left.Radius == right.Radius && left.Color == right.Color); }
+            public override bool Equals(object obj) { return (obj is VertexParticle && this == (VertexParticle)obj); }
             public override int GetHashCode() { return (Position.GetHashCode() | Color.GetHashCode() | Radius.GetHashCode()); }
             public override string ToString() { return Position.ToString(); }
 
@@ -300,8 +300,6 @@ namespace AlphaMorph.Stage
         /// <param name="camera">The game's camera.</param>
         public void Draw(GameTime gameTime, GameLibrary.Camera.Camera camera)
         {
-            RasterizerState rs = new RasterizerState();
-
             // Unit scale and identity rotation leave only the translation, so points computed
             // around the origin are placed at the portal's position.
             Matrix worldViewProjection = Matrix.CreateScale(1) *

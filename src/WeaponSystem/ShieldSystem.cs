@@ -115,9 +115,8 @@ namespace AlphaMorph.WeaponSystem
             this.position = location;
             if (shieldNeedsToDraw)
             {
-                // Milliseconds of the elapsed time only, in seconds, so the shield lasts
-                // shieldDuration seconds of play.
-                shieldActiveTime += gameTime.ElapsedGameTime.Milliseconds / 1000f;
+                // The elapsed time in seconds, so the shield lasts shieldDuration seconds of play.
+                shieldActiveTime += (float)gameTime.ElapsedGameTime.TotalMilliseconds / 1000f;
 
                 ChangeAlpha();
 

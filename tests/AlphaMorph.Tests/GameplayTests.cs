@@ -119,6 +119,14 @@ namespace AlphaMorph.Tests
                 Assert.Contains(entities, e => e is Asteroid);
                 Assert.Contains(entities, e => e is Debris);
                 Assert.Contains(entities, e => e.GetType().Name == "Planetoid");
+                // Asteroids and debris spin, and asteroids away from the centre drift straight at it.
+                var rocks = entities.Where(e => e is Asteroid || e is Debris).ToList();
+                Quaternion[] turned = rocks.Select(e => e.Orientation).ToArray();
+                driver.Frames(1);
+                Assert.All(rocks, e => Assert.NotEqual(turned[rocks.IndexOf(e)], e.Orientation));
+                var far = rocks.OfType<Asteroid>().Where(a => a.Position.Length() > 300).ToList();
+                Assert.NotEmpty(far);
+                Assert.All(far, a => Assert.True(Vector3.Dot(Vector3.Normalize(a.Velocity), -Vector3.Normalize(a.Position)) > 0.999f, "an asteroid drifts off the centre"));
                 Assert.Single(gamePlay.Alphas);
                 Assert.NotNull(Field(Field(gamePlay, "setting"), "skybox"));
                 var gateway = (Portal)Field(gamePlay, "gateway");
@@ -261,6 +269,10 @@ namespace AlphaMorph.Tests
                 Assert.Equal(2, alpha.LaserLevel);
                 Assert.Equal(energy - alpha.AlphaSettings.LaserPlatformSettings[1].upgradeCost, alpha.Energy);
                 Assert.Equal(MorphingModel.State.MORPHING, alpha.LaserModel.MorphState);
+                // Meanwhile the laser is drawn through the morph effect, blending by the interval.
+                var morph = (Microsoft.Xna.Framework.Graphics.Effect)Field(alpha.LaserModel, "morphingEffect");
+                Assert.True(alpha.LaserModel.MorphInterval > 0);
+                Assert.Equal(alpha.LaserModel.MorphInterval, morph.Parameters["Interval"].GetValueSingle());
                 driver.Until(() => alpha.LaserModel.MorphState == MorphingModel.State.STATIC, 60);
                 Assert.Equal(2, alpha.LaserModel.CurrentLevel);
 
@@ -363,7 +375,41 @@ namespace AlphaMorph.Tests
                 Assert.True(GamePlayManager.AddDynamicGameEntity(ahead));
                 driver.Until(() => ahead.Tombstoned, 90);
                 Assert.Equal(collected + released.Energy + 25, (float)Field(alpha, "totalEnergyCollected"));
+
+                // A blaster at rest sets off for cover at no more than its top speed.
+                var resting = new Blaster(enemies.blasterSettings.Tag, rock.Position + new Vector3(0, 300, 0), Vector3.Zero, Quaternion.Identity,
+                    enemies.blasterSettings, stage.blasterRadius);
+                Assert.True(GamePlayManager.AddDynamicGameEntity(resting));
+                driver.Until(() => resting.Velocity != Vector3.Zero, 10);
+                Assert.True(resting.Velocity.Length() <= enemies.blasterSettings.ThrusterSystemSettings.MaxSpeed * 1.001f, "the blaster sets off at " + resting.Velocity.Length());
+                resting.Tombstoned = true;
+
+                // A spent carrier fades, so a packet behind it shows through.
+                Matrix eye = Matrix.Invert(gamePlay.Players[0].Camera.View);
+                var behind = new EnergyPacket(eye.Translation + eye.Forward * 1100, 25, 60);
+                Assert.True(GamePlayManager.AddDynamicGameEntity(behind));
+                var spent = new Carrier(enemies.carrierSettings.Tag, eye.Translation + eye.Forward * 700, Vector3.Zero, Quaternion.Identity,
+                    enemies.carrierSettings, stage.spacecraftCarrier, gamePlay);
+                Assert.True(GamePlayManager.AddDynamicGameEntity(spent));
+                spent.Energy = 0;
+                driver.Until(() => (float)Field(spent, "alpha") < 0.7f, 90);
+                Color seen = ScenePixel(gamePlay, behind.Position);
+                behind.Tombstoned = true;
+                driver.Frames(1);
+                Color unseen = ScenePixel(gamePlay, behind.Position);
+                Assert.True(seen.B > unseen.B + 10, "the packet does not show through the fading carrier: blue " + seen.B + " with it, " + unseen.B + " without");
             }
+        }
+
+        /// <summary>The scene (drawn before the HUD and the Alphas) at a point's place on player one's screen.</summary>
+        static Color ScenePixel(GamePlayManager gamePlay, Vector3 point)
+        {
+            Player player = gamePlay.Players[0];
+            Vector3 onScreen = player.PlayerViewport.Project(point, player.Camera.Projection, player.Camera.View, Matrix.Identity);
+            var scene = ((BloomPostprocess.BloomComponent[])Field(gamePlay, "bloom"))[0].FinalRenderTarget;
+            var pixel = new Color[1];
+            scene.GetData(0, new Rectangle((int)onScreen.X - player.PlayerViewport.X, (int)onScreen.Y - player.PlayerViewport.Y, 1, 1), pixel, 0, 1);
+            return pixel[0];
         }
 
         static string[] Messages(GameDriver driver)
