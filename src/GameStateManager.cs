@@ -266,7 +266,7 @@ namespace AlphaMorph
                     break;
             }
            
-            base.Update(gameTime);
+            base.Draw(gameTime);
         }
         #endregion
 

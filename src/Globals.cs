@@ -56,57 +56,20 @@ namespace AlphaMorph
         }
 
         /// <summary>
-        /// The result lands somewhere in about -π/2 to 2π, depending on the quadrant. When X is 0
-        /// the division gives infinity or NaN.
+        /// The turn about Up that brings Vector3.Forward over the vector's X and Z, from -π to π.
         /// </summary>
         public static float YawFromVector(Vector3 vector)
         {
-            float yaw = (float)Math.Atan(vector.Z / vector.X);
-
-            if (vector.Z >= 0)
-            {
-                if (vector.X < 0)
-                {
-                    yaw = MathHelper.TwoPi - yaw;
-                }
-            }
-            else
-            {
-                if (vector.X <= 0)
-                {
-                    yaw += MathHelper.Pi;
-                }
-                else
-                {
-                    yaw = MathHelper.Pi - yaw;
-                }
-            }
-
-            return yaw;
+            return (float)Math.Atan2(-vector.X, -vector.Z);
         }
 
+        /// <summary>
+        /// The climb of the vector above the X-Z plane, from -π/2 to π/2.
+        /// </summary>
         public static float PitchFromVector(Vector3 vector)
         {
             // A zero-length vector divides by zero here and gives NaN.
             float pitch = (float)Math.Asin(vector.Y / vector.Length());
-            if (vector.Z >= 0)
-            {
-                if (vector.X < 0)
-                {
-                    pitch = MathHelper.Pi - pitch;
-                }
-            }
-            else
-            {
-                if (vector.X <= 0)
-                {
-                    pitch += MathHelper.Pi;
-                }
-                else
-                {
-                    pitch = MathHelper.Pi - pitch;
-                }
-            }
 
             return pitch;
         }

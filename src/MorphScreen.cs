@@ -604,7 +604,7 @@ namespace AlphaMorph
             // branches above drew a message.
             if (!somethingMade && !curMenuEntry.IsEnabled && !curMenuEntry.IsChecked)
             {
-                Vector2 noEnergy = new Vector2(player.PlayerViewport.TitleSafeArea.Center.X - d.MeasureString(NOT_ENOUGH_ENERGY).X / 2, startingHeight + offset * 4);
+                Vector2 noEnergy = new Vector2(player.PlayerViewport.TitleSafeArea.Center.X - d.MeasureString(NOT_AVAILABLE).X / 2, startingHeight + offset * 4);
                 spriteBatch.DrawString(d, NOT_AVAILABLE, noEnergy, Color.LightGray);
             }
 

@@ -2342,7 +2342,7 @@ namespace AlphaMorph.Gameplay
 
                     if (range != null)
                     {
-                        if ((dge.Position - ray.Position).Length() < distance)
+                        if (range < distance)
                         {
                             distance = (float)range;
                             foundObject = dge;
@@ -2658,9 +2658,10 @@ namespace AlphaMorph.Gameplay
 
         private void HandleAsteroidOnDebris(Asteroid asteroid, Debris debris)
         {
-            Vector3 collisionVector = debris.Position;
+            Vector3 collisionVector = asteroid.Position - debris.Position;
             collisionVector.Normalize();
-            Vector3.Reflect(asteroid.Velocity, collisionVector);
+            asteroid.MoveBack();
+            asteroid.Velocity = Vector3.Reflect(asteroid.Velocity, collisionVector);
         }
 
         private void HandleAsteroidOnCraft(Ship ship, Asteroid asteroid)
@@ -2754,7 +2755,7 @@ namespace AlphaMorph.Gameplay
             RemoveDynamicGameEntity(missile);
             RemoveDynamicGameEntity(debris);
             audio.PlaySfx("Explosion", Globals.sfxVolume);
-            ReleaseEnergy(debris.Position, debris.Energy);
+            ReleaseEnergy(debris.Position, debris.EnergyReleased);
         }
 
         private void HandleMissileOnMissileCollision(Missile missile1, Missile missile2)

@@ -136,7 +136,7 @@ namespace AlphaMorph.Hud
                     GetTimerPosition4Player(viewport, playerPosition);
                 }
 
-                playerPanelScale = new Vector2(MULTIPLE_PLAYER_RADAR_SCALE);
+                playerPanelScale = new Vector2(MULTIPLE_PLAYER_PLAYER_PANEL_SCALE);
                 playerPanelUpgradeBarWidth = PLAYER_PANEL_UPGRADE_BAR_WIDTH;
                 if (hudCount == 2)
                 {

@@ -159,6 +159,9 @@ namespace AlphaMorph.Hud
         {
             ContentManager content = Globals.alphaMorph.Content;
             background = content.Load<Texture2D>("Hud elements/upgradeBar");
+            font = content.Load<SpriteFont>("Fonts/hudFont");
+            dimAdvancing = (int)(font.MeasureString(ADVANCING_TEXT).X / 2);
+            dimRegressing = (int)(font.MeasureString(REGRESSING_TEXT).X / 2);
         }
         #endregion
 
@@ -177,7 +180,7 @@ namespace AlphaMorph.Hud
 
 
                 // The caption is centred by subtracting half its measured width from the bar's
-                // centre X; dimAdvancing and dimRegressing must hold those half widths.
+                // centre X; dimAdvancing and dimRegressing hold those half widths.
                 spriteBatch.DrawString(font, (advancing)?ADVANCING_TEXT:REGRESSING_TEXT,
                     new Vector2(destinationRect.Center.X - ((advancing)?dimAdvancing:dimRegressing), destinationRect.Top), Color.Yellow);
                 

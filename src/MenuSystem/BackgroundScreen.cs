@@ -61,9 +61,12 @@ namespace AlphaMorph.MenuSystem
         /// </summary>
         public override void UnloadContent()
         {
-            // If this is the game's shared content manager, unloading it frees every asset loaded
-            // through it, not just this texture.
-            content.Unload();
+            // The game's shared content manager stays loaded, since other screens use its
+            // assets; only a manager of this screen's own is unloaded.
+            if (content != Globals.alphaMorph.Content)
+            {
+                content.Unload();
+            }
         }
 
 

@@ -99,6 +99,7 @@ namespace AlphaMorph.MenuSystem
 			if (activeCredits.Count == 0 && completeCredits.Count == 0)
 			{
 				Transition();
+				return;
 			}
 
 			frameCount++;

@@ -174,9 +174,8 @@ namespace AlphaMorph.MenuSystem
 
             spriteBatch.DrawString(controlFont, Properties.Resources.MenuChoiceSelect, new Vector2(right - captionWidth,
                 leftControlVector.Y - controlFont.MeasureString(Properties.Resources.MenuChoiceSelect).Y - leftSpacingOffset - tallestController * 0.5f), textColor);
-            // The icon is drawn at full scale, though its position is worked out with a 0.75
-            // scale.
-            spriteBatch.DrawString(controllerImageFont, "'", new Vector2(right - offset, leftControlVector.Y - controllerImageFont.MeasureString("'").Y * 0.75f), controllerColor);
+            // The icon is drawn at the 0.75 scale its position is worked out with.
+            spriteBatch.DrawString(controllerImageFont, "'", new Vector2(right - offset, leftControlVector.Y - controllerImageFont.MeasureString("'").Y * 0.75f), controllerColor, 0, Vector2.Zero, 0.75f, SpriteEffects.None, 0);
 
             spriteBatch.End();
         }

@@ -307,6 +307,9 @@ namespace AlphaMorph.MenuSystem
         /// </summary>
         protected internal virtual void OnEntryRightSelected(PlayerIndex playerIndex)
         {
+            // A list entry steps its choice before its handlers run.
+            if (dynamic)
+                RaiseValue();
             if (Right != null)
                 Right(this, new PlayerIndexEventArgs(playerIndex));
         }
@@ -320,6 +323,8 @@ namespace AlphaMorph.MenuSystem
         {
             // Unlike Selected and Right, this passes -1 as a second argument, which marks the left
             // direction for the handlers.
+            if (dynamic)
+                LowerValue();
             if (Left != null)
                 Left(this, new PlayerIndexEventArgs(playerIndex, -1));
         }

@@ -218,6 +218,9 @@ namespace AlphaMorph.MenuSystem
                     UpdateMenuSelection(-menuMovementDirection);
                     // Divides by the entry count, so a ring menu with no entries throws here.
                     targetRotatation = (360 / MenuEntries.Count);
+                    // As in a list, the turn is this frame's only action.
+                    Poll = true;
+                    return;
                 }
 
                 // Move to the next menu entry?
@@ -229,6 +232,8 @@ namespace AlphaMorph.MenuSystem
                     menuMovementDirection = -1;
                     UpdateMenuSelection(-menuMovementDirection);
                     targetRotatation = -(360 / MenuEntries.Count);
+                    Poll = true;
+                    return;
                 }
             } 
             else

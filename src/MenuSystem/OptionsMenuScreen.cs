@@ -278,7 +278,7 @@ namespace AlphaMorph.MenuSystem
                 new Vector2(rightX - gap,
                             controlsPosition.Y -
                             controllerImageFont.MeasureString("'").Y * .75f),
-                            overColor);
+                            overColor, 0, Vector2.Zero, .75f, SpriteEffects.None, 0);
             
             centerOffset = controlFont.MeasureString(Resources.MenuChoiceBack).X;
             gap = centerOffset / 2 + controllerImageFont.MeasureString(")").X * .75f / 2;
@@ -292,7 +292,7 @@ namespace AlphaMorph.MenuSystem
                 new Vector2(rightX - gap * 3,
                             controlsPosition.Y -
                             controllerImageFont.MeasureString(")").Y * .75f),
-                            overColor);
+                            overColor, 0, Vector2.Zero, .75f, SpriteEffects.None, 0);
 
 
 
@@ -353,9 +353,10 @@ namespace AlphaMorph.MenuSystem
 
         private void OnMusic(object sender, PlayerIndexEventArgs e)
         {
-            // Each step moves 0.3, and leaving the 0 to 1 range wraps: from 1.0 up gives 1.3 and
-            // becomes 0, and from 0 down becomes 1.
-            Globals.musicVolume += .3f * e.Direction;
+            // Each step moves 0.3, rounded to a tenth so float error never drifts a level across
+            // a band limit, and leaving the 0 to 1 range wraps: from 1.0 up gives 1.3 and becomes
+            // 0, and from 0 down becomes 1.
+            Globals.musicVolume = (float)Math.Round(Globals.musicVolume + .3f * e.Direction, 1);
 
 
             // Zero counts as leaving the range going down, so stepping down to exactly 0 lands on

@@ -169,7 +169,7 @@ namespace AlphaMorph.MenuSystem
                 int logoHeight = (int)(height * LOGO_SIZE);
 
                 // Calculate scale
-                float scale = (float)logoHeight / height;
+                float scale = (float)logoHeight / logos[currentLogo].Height;
 
                 // Vector2 centered horizontally, in the upper quarter of the screen
                 Vector2 logoPosition = new Vector2(width / 2, height / 4);

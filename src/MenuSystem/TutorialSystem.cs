@@ -174,9 +174,9 @@ namespace AlphaMorph.MenuSystem
 				tutorials[i].VerticalPosition += SCROLL_RATE;
 				if (tutorials[i].VerticalPosition < STOPPING_POSITION)
 				{
-					// After RemoveAt the next entry moves down to index i and is not checked until
-					// the next Update.
-					tutorials.RemoveAt(i);
+					// After RemoveAt the next entry moves down to index i, so i steps back to
+					// scroll it this frame too.
+					tutorials.RemoveAt(i--);
 				}
 			}
         }

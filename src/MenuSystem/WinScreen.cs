@@ -181,10 +181,10 @@ namespace AlphaMorph.MenuSystem
                 int screenHeight = viewport.Height;
                 int screenWidth = Globals.alphaMorph.GraphicsDevice.Viewport.Width;
 
-                // The logo scale comes only from LOGO_SIZE, not from the texture size. For
-                // example, a screen 720 px high gives a size of 540 and a scale of 0.75.
+                // The logo is scaled to LOGO_SIZE of the screen height. For example, a screen
+                // 720 px high gives a size of 540, and a logo 270 px high a scale of 2.
                 int size = (int)(screenHeight * LOGO_SIZE);
-                float scale = (float)size / (float)screenHeight;
+                float scale = (float)size / (float)logos[currentLogo].Height;
 
                 Vector2 origin = new Vector2(screenWidth / 2, screenHeight / 2);
 

@@ -135,6 +135,13 @@ namespace AlphaMorph.WeaponSystem
                 position += velocity * (float)gameTime.ElapsedGameTime.TotalSeconds;
             }
 
+            // Once the tip has caught up with the stopped position, the shot has shrunk away.
+            if (status == LaserStatus.IMPACTING && Vector3.Dot(position - tip, velocity) <= 0)
+            {
+                GamePlayManager.RemoveDynamicGameEntity(this);
+                return;
+            }
+
             if (status != LaserStatus.IN_FLIGHT)
             {
                 // Scale follows the current length: length 20, savedScale 2 and a gap of 5 give

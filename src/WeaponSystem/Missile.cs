@@ -308,9 +308,8 @@ namespace AlphaMorph.WeaponSystem
                 return false;
             }
 
-            // Distances are truncated to int. If every candidate is 1000 or more units away, index
-            // 0 stays chosen; e.g. distances 1200 and 1500 pick the first.
-            const int LARGE_NUMBER = 1000;
+            // Distances are truncated to int; the nearest candidate is chosen however far away.
+            const int LARGE_NUMBER = int.MaxValue;
             int smallestDistance = LARGE_NUMBER;
             int smallestIndex = 0;
             for (int i = 0; i < list.Count; i++)
@@ -324,8 +323,13 @@ namespace AlphaMorph.WeaponSystem
                 }
             }
 
+            // A lost target no longer counts this missile.
+            if (homingTarget != null)
+            {
+                homingTarget.LockedOnMissiles--;
+            }
             homingTarget = list[smallestIndex];
-            // Balanced by the decrement in Detonate.
+            // Balanced by the decrement in Detonate, or above when the target is lost.
             homingTarget.LockedOnMissiles++;
             return true;
         }

@@ -79,6 +79,7 @@ namespace AlphaMorph.Tests
                     Assert.Equal(new Point(1280, 360), new Point(players[i].RenderTarget.Width, players[i].RenderTarget.Height));
                     Matrix projection = players[i].Camera.Projection;
                     Assert.Equal(1280f / 360f, projection.M22 / projection.M11, 3);
+                    Assert.Equal(new Vector2(0.5f), GameplayTests.Field(players[i].Hud.PlayerPanel, "scale"));
                 }
                 Assert.NotSame(players[0].Camera, players[1].Camera);
 

@@ -194,6 +194,8 @@ namespace AlphaMorph.Tests
                 Alpha alpha = gamePlay.Alphas[0];
                 ClearScenery();
                 Grunt ahead = AddGrunt(gamePlay, Nose(alpha) * 500 + new Vector3(60, 0, 0));
+                // An energy packet on the way takes the shot, which shrinks into it and is gone.
+                Assert.True(GamePlayManager.AddDynamicGameEntity(new EnergyPacket(Vector3.Lerp(alpha.Position, ahead.Position, 0.4f), 25, 40)));
                 driver.Frames(2);
                 Assert.Same(ahead, Field(alpha, "currentTarget"));
 
@@ -204,6 +206,9 @@ namespace AlphaMorph.Tests
                 Assert.NotEmpty(lasers);
                 foreach (var laser in lasers)
                     Assert.True(Vector3.Dot(Vector3.Normalize(laser.Velocity), Vector3.Normalize(ahead.Position - laser.Position)) > 0.99f, "the laser flies at the locked target");
+                float gruntEnergy = ahead.Energy;
+                driver.Until(() => lasers.All(laser => laser.Tombstoned), 30);
+                Assert.Equal(gruntEnergy, ahead.Energy);
 
                 driver.Tap(Buttons.RightShoulder);
                 var missiles = Entities().OfType<WeaponSystem.Missile>().ToList();

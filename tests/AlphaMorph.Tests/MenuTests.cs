@@ -87,6 +87,9 @@ namespace AlphaMorph.Tests
                 Assert.Equal(0.6f, Globals.musicVolume, 3);
                 Assert.Equal(0.6f, MediaPlayer.Volume, 3);
                 Assert.Equal(MediaState.Playing, MediaPlayer.State);
+                // Down past the wrap to full and on to 0.4, which is still Medium.
+                Taps(driver, Buttons.DPadLeft, Buttons.DPadLeft, Buttons.DPadLeft, Buttons.DPadLeft);
+                Assert.Equal("Music Volume: Medium", ((AlphaMorph.MenuSystem.MenuEntryItem)Field(driver.Screens.Last(), "music")).Text);
 
                 // Each new level plays "Transition" at that level: High at full volume, Low at a third.
                 driver.Tap(Buttons.DPadDown);
