@@ -120,7 +120,7 @@ namespace AlphaMorph
 
         private SpriteFont tickerFont;
 
-        private SpriteFont d;
+        private SpriteFont font;
 
         private ArrayPosition arrayPosition = new ArrayPosition(0, 0);
 
@@ -147,7 +147,7 @@ namespace AlphaMorph
         { 
             //load each texture
             base.LoadContent();
-            d = Globals.alphaMorph.Content.Load<SpriteFont>("Fonts/energydiskfont");
+            font = Globals.alphaMorph.Content.Load<SpriteFont>("Fonts/energydiskfont");
             swatch = Globals.alphaMorph.Content.Load<Texture2D>("Hud elements\\swatch");
             MenuEntryCheckbox.Checked = Globals.alphaMorph.Content.Load<Texture2D>("Textures\\checked");
             MenuEntryCheckbox.Unchecked = Globals.alphaMorph.Content.Load<Texture2D>("Textures\\unchecked");
@@ -213,7 +213,7 @@ namespace AlphaMorph
             // therefore not used; Draw reads progressHeight directly.
             progressBarPosition = new Vector2(startingPosition, progressHeight);
             progressHeight = startingHeight - (offset);
-            progressLabel = new TextLabel(new Vector2(startingPosition, progressHeight - d.MeasureString(PROGRESS).Y * 1.5f), PROGRESS, Color.White);
+            progressLabel = new TextLabel(new Vector2(startingPosition, progressHeight - font.MeasureString(PROGRESS).Y * 1.5f), PROGRESS, Color.White);
 
             // Indexed [system, level]; arrayPosition.X selects the system and arrayPosition.Y
             // selects the level.
@@ -242,7 +242,7 @@ namespace AlphaMorph
         private int GetIconYPosition(int pos)
         {
             // Vertically centres the icon backdrop on the bottom edge of the row's text label.
-            return (int)(textLabels[pos].Position.Y + d.MeasureString(textLabels[pos].LabelText).Y - (iconBackdrop.Height / 2));
+            return (int)(textLabels[pos].Position.Y + font.MeasureString(textLabels[pos].LabelText).Y - (iconBackdrop.Height / 2));
         }
 
         private int GetButtonStartingPosition(int initialPosition)
@@ -257,7 +257,7 @@ namespace AlphaMorph
             int maxNumber = 0;
             foreach (String label in p)
             {
-                Vector2 size = d.MeasureString(label);
+                Vector2 size = font.MeasureString(label);
                 if (size.X > maxNumber)
                 {
                     maxNumber = (int)size.X;
@@ -530,7 +530,7 @@ namespace AlphaMorph
                 new Color(0, 0, 0, 170));
 
             // legend
-            progressLabel.Draw(spriteBatch, d);
+            progressLabel.Draw(spriteBatch, font);
             for (int i = 0; i < player.UpgradesRequiredPerStage; i++)
             {
                 Color c = Color.DarkGray;
@@ -575,9 +575,9 @@ namespace AlphaMorph
             {
                 DrawEnergyPanel(COST, Color.Red, changeLevel, Math.Abs(changeLevel - energyLevel));
 
-                Vector2 upgradeSize = d.MeasureString(UPGRADE);
+                Vector2 upgradeSize = font.MeasureString(UPGRADE);
                 spriteBatch.DrawString(controllerImageFont, A_BUTTON, new Vector2(player.PlayerViewport.TitleSafeArea.Center.X, startingHeight + offset * 4) - (new Vector2((arrowSize.X + upgradeSize.X) / 2, 0)) - arrowTranslation, Color.White, 0.0f, Vector2.Zero, 0.5f, SpriteEffects.None, 0);
-                spriteBatch.DrawString(d, UPGRADE, new Vector2(player.PlayerViewport.TitleSafeArea.Center.X, startingHeight + offset * 4) - (new Vector2((arrowSize.X + upgradeSize.X) / 2, 0)) + new Vector2(arrowSize.X, 0), Color.White);
+                spriteBatch.DrawString(font, UPGRADE, new Vector2(player.PlayerViewport.TitleSafeArea.Center.X, startingHeight + offset * 4) - (new Vector2((arrowSize.X + upgradeSize.X) / 2, 0)) + new Vector2(arrowSize.X, 0), Color.White);
 
                 somethingMade = true;
             }
@@ -585,16 +585,16 @@ namespace AlphaMorph
             {
                 DrawEnergyPanel(REFUND, Color.Green, changeLevel, changeLevel + energyLevel);
 
-                Vector2 downgradeSize = d.MeasureString(DOWNGRADE);
+                Vector2 downgradeSize = font.MeasureString(DOWNGRADE);
                 spriteBatch.DrawString(controllerImageFont, A_BUTTON, new Vector2(player.PlayerViewport.TitleSafeArea.Center.X, startingHeight + offset * 4) - (new Vector2((arrowSize.X + downgradeSize.X) / 2, 0)) - arrowTranslation, Color.White, 0.0f, Vector2.Zero, 0.5f, SpriteEffects.None, 0);
-                spriteBatch.DrawString(d, DOWNGRADE, new Vector2(player.PlayerViewport.TitleSafeArea.Center.X, startingHeight + offset * 4) - (new Vector2((arrowSize.X + downgradeSize.X) / 2, 0)) + new Vector2(arrowSize.X, 0), Color.White);
+                spriteBatch.DrawString(font, DOWNGRADE, new Vector2(player.PlayerViewport.TitleSafeArea.Center.X, startingHeight + offset * 4) - (new Vector2((arrowSize.X + downgradeSize.X) / 2, 0)) + new Vector2(arrowSize.X, 0), Color.White);
 
                 somethingMade = true;
             }
             else if (energyDifferential >= currentEnergy)
             {
-                Vector2 noEnergy = new Vector2(player.PlayerViewport.TitleSafeArea.Center.X - d.MeasureString(NOT_ENOUGH_ENERGY).X / 2, startingHeight + offset * 4);
-                spriteBatch.DrawString(d, NOT_ENOUGH_ENERGY, noEnergy, Color.LightGray);
+                Vector2 noEnergy = new Vector2(player.PlayerViewport.TitleSafeArea.Center.X - font.MeasureString(NOT_ENOUGH_ENERGY).X / 2, startingHeight + offset * 4);
+                spriteBatch.DrawString(font, NOT_ENOUGH_ENERGY, noEnergy, Color.LightGray);
 
                 somethingMade = true;
             }
@@ -604,12 +604,12 @@ namespace AlphaMorph
             // branches above drew a message.
             if (!somethingMade && !curMenuEntry.IsEnabled && !curMenuEntry.IsChecked)
             {
-                Vector2 noEnergy = new Vector2(player.PlayerViewport.TitleSafeArea.Center.X - d.MeasureString(NOT_AVAILABLE).X / 2, startingHeight + offset * 4);
-                spriteBatch.DrawString(d, NOT_AVAILABLE, noEnergy, Color.LightGray);
+                Vector2 noEnergy = new Vector2(player.PlayerViewport.TitleSafeArea.Center.X - font.MeasureString(NOT_AVAILABLE).X / 2, startingHeight + offset * 4);
+                spriteBatch.DrawString(font, NOT_AVAILABLE, noEnergy, Color.LightGray);
             }
 
             String curSystemDesc = systemDescription[arrayPosition.X, arrayPosition.Y];
-            spriteBatch.DrawString(d, curSystemDesc, new Vector2(player.PlayerViewport.TitleSafeArea.Center.X - (int)(d.MeasureString(curSystemDesc).X / 2), startingHeight + offset * 6), Color.GhostWhite);
+            spriteBatch.DrawString(font, curSystemDesc, new Vector2(player.PlayerViewport.TitleSafeArea.Center.X - (int)(font.MeasureString(curSystemDesc).X / 2), startingHeight + offset * 6), Color.GhostWhite);
 
             spriteBatch.End();
         }
