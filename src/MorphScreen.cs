@@ -20,7 +20,7 @@ namespace AlphaMorph
     class MorphScreen : MenuScreen
     {
         /// <summary>
-        /// Columns per system. Populate treats level p as the count of checked boxes, so a level of
+        /// Columns per system. Populate treats the level as the count of checked boxes, so a level of
         /// 6 fills a whole row and leaves no upgrade box.
         /// </summary>
         private const int MAX_SYSTEM_LEVEL = 6;
@@ -252,10 +252,10 @@ namespace AlphaMorph
         }
 
         /******************************************/
-        private int GetStartingPosition(String[] p)
+        private int GetStartingPosition(String[] labels)
         {
             int maxNumber = 0;
-            foreach (String label in p)
+            foreach (String label in labels)
             {
                 Vector2 size = font.MeasureString(label);
                 if (size.X > maxNumber)
@@ -359,29 +359,29 @@ namespace AlphaMorph
         }
 
         /******************************************/
-        private void Populate(int SYSTEM, int p, int p2)
+        private void Populate(int SYSTEM, int level, int upgradeCost)
         {
-            for (int i = 0; i < p; i++)
+            for (int i = 0; i < level; i++)
             {
                 systemArray[SYSTEM, i].IsChecked = true; 
             }
-            for (int j = p; j < MAX_SYSTEM_LEVEL; j++)
+            for (int j = level; j < MAX_SYSTEM_LEVEL; j++)
             {
                 systemArray[SYSTEM,j].IsChecked = false;
             }
 
-            if (p < MAX_SYSTEM_LEVEL)
+            if (level < MAX_SYSTEM_LEVEL)
             {
                 // Upgrade is offered only if energy exceeds the cost and the stage's upgrade quota
                 // is not yet reached. The quota check is skipped before the first upgrade.
-                systemArray[SYSTEM, p].IsEnabled = player.PlayerShip.Energy > p2 
+                systemArray[SYSTEM, level].IsEnabled = player.PlayerShip.Energy > upgradeCost 
                                                     && (player.PlayerShip.TotalUpgrades == 0 
                                                         || player.Hud.PlayerPanel.UpgradesAchieved != player.PlayerShip.UpgradesRequiredThisStage);
             }
             // The top checked box becomes the downgrade cell, but the first level is never
             // enabled, so a system cannot go below level 1.
-            if (p - 1 >= 0)
-                systemArray[SYSTEM, p - 1].IsEnabled = p - 1 > 0;
+            if (level - 1 >= 0)
+                systemArray[SYSTEM, level - 1].IsEnabled = level - 1 > 0;
         }
 
         /******************************************/
@@ -618,7 +618,7 @@ namespace AlphaMorph
         /// Draws energy, change and projected percentages in a row centred on the title-safe area.
         /// The middle label is centred independently of the other two.
         /// </summary>
-        private void DrawEnergyPanel(String label, Color color, float dif, float p)
+        private void DrawEnergyPanel(String label, Color color, float dif, float projected)
         {
             int labelHeight = startingHeight + offset * 5;
 
@@ -632,7 +632,7 @@ namespace AlphaMorph
 
             DrawEnergyPercentage(ENERGY, player.PlayerShip.Energy / player.PlayerShip.MaxEnergy, new Vector2(player.PlayerViewport.TitleSafeArea.Center.X - totalLength / 2, labelHeight), Color.Cyan);
             DrawEnergyPercentage(label, dif, new Vector2(player.PlayerViewport.TitleSafeArea.Center.X - labelLength / 2, labelHeight), color);
-            DrawEnergyPercentage(PROJECTED, p, new Vector2(player.PlayerViewport.TitleSafeArea.Center.X + (totalLength / 2 - projectedLabelLength), labelHeight), Color.Yellow);
+            DrawEnergyPercentage(PROJECTED, projected, new Vector2(player.PlayerViewport.TitleSafeArea.Center.X + (totalLength / 2 - projectedLabelLength), labelHeight), Color.Yellow);
         }
 
         protected void DrawIcon(Texture2D icon, Rectangle location, Color color, bool max, float percentFull)
@@ -651,9 +651,9 @@ namespace AlphaMorph
         {
             Vector2 labelSize = tickerFont.MeasureString(label);
             Vector2 fullPercentSize = tickerFont.MeasureString("100%");
-            int m = 2;
+            int margin = 2;
 
-            Rectangle percentBox = new Rectangle((int)(location.X + labelSize.X + m), (int)(location.Y - m), (int)(fullPercentSize.X + m * 2), (int)(fullPercentSize.Y + m * 2));
+            Rectangle percentBox = new Rectangle((int)(location.X + labelSize.X + margin), (int)(location.Y - margin), (int)(fullPercentSize.X + margin * 2), (int)(fullPercentSize.Y + margin * 2));
 
             spriteBatch.DrawString(tickerFont, label, location, Color.White);
 
@@ -664,7 +664,7 @@ namespace AlphaMorph
 
             spriteBatch.Draw(swatch, percentBox, Color.Black);
 
-            spriteBatch.DrawString(tickerFont, percentage, new Vector2(percentBox.Left+m, percentBox.Top+m), energyColor);
+            spriteBatch.DrawString(tickerFont, percentage, new Vector2(percentBox.Left+margin, percentBox.Top+margin), energyColor);
         }
 
         private int CalculateLength(String label)
