@@ -199,7 +199,7 @@ namespace AlphaMorph
 
             /*************cost************************/
 
-            int barLength = offset * 6 / player.UpgradesRequiredPerStage;
+            int barLength = offset * MAX_SYSTEM_LEVEL / player.UpgradesRequiredPerStage;
             textStartingPosition += (iconBackdrop.Width);
 
             progressOffset = (int)(barLength * 0.2);
