@@ -69,9 +69,7 @@ namespace AlphaMorph
         public static float PitchFromVector(Vector3 vector)
         {
             // A zero-length vector divides by zero here and gives NaN.
-            float pitch = (float)Math.Asin(vector.Y / vector.Length());
-
-            return pitch;
+            return (float)Math.Asin(vector.Y / vector.Length());
         }
 
         public static int yawSensitivity = 5;
