@@ -188,8 +188,8 @@ namespace AlphaMorph.MenuSystem
         {
             content = Globals.alphaMorph.Content;
 
-            controllerImageFont = ((ContentManager)content).Load<SpriteFont>("Fonts/xboxControllerSpriteFont");
-            buttonFont = ((ContentManager)content).Load<SpriteFont>("Fonts/hudFont");
+            controllerImageFont = content.Load<SpriteFont>("Fonts/xboxControllerSpriteFont");
+            buttonFont = content.Load<SpriteFont>("Fonts/hudFont");
         }
 
 
