@@ -107,8 +107,7 @@ namespace AlphaMorph.MenuSystem
 		{
 			spriteBatch = AlphaMorphGame.game.SpriteBatch;
 			controlFont = Globals.alphaMorph.Content.Load<SpriteFont>("Fonts/energydiskfont");
-			string dummyString = "test";
-			height = controlFont.MeasureString(dummyString).Y;
+			height = controlFont.MeasureString("test").Y;
 			// With a 720-pixel safe area and a 24-pixel line: start at 696, removed below 576, so
 			// a message lasts about 60 updates.
 			STARTING_POSITION = (int)(AlphaMorphGame.game.GraphicsDevice.Viewport.TitleSafeArea.Height - height);
