@@ -101,10 +101,9 @@ namespace AlphaMorph.MenuSystem
                         }
                     else
                     {
-                        // Equivalent to subtracting elapsed; the fade-out uses FADE_IN_TIME, which
-                        // is equal to FADE_OUT_TIME.
-                        fadeOutTimer -= (FADE_IN_TIME * elapsed) / FADE_IN_TIME;
-                        logoAlpha -= elapsed / FADE_IN_TIME;
+                        // Equivalent to subtracting elapsed.
+                        fadeOutTimer -= (FADE_OUT_TIME * elapsed) / FADE_OUT_TIME;
+                        logoAlpha -= elapsed / FADE_OUT_TIME;
                     }
                     break;
 
@@ -191,7 +190,7 @@ namespace AlphaMorph.MenuSystem
         {
             mode = Mode.FADING_IN;
             fadeInTimer = FADE_IN_TIME;
-            fadeOutTimer = FADE_IN_TIME;
+            fadeOutTimer = FADE_OUT_TIME;
             displayTimer = DISPLAY_TIME;
             logoAlpha = 0f;
         }//end method, Reset.
