@@ -179,10 +179,10 @@ namespace AlphaMorph.MenuSystem
 
             // The order of these additions sets the paging order; index 0 is the page where Back
             // leaves the screen.
-            helpScreens.Add(new TextScreen(buttonFont, null, TextScreen.info, TextScreen.HEADER));
+            helpScreens.Add(new TextScreen(textFont, null, TextScreen.info, TextScreen.HEADER));
             helpScreens.Add(new ControllerLayoutScreen(controller, dpad, legends));
-            helpScreens.Add(new InfoScreen(content, buttonFont, helpScreenRectangle));
-            helpScreens.Add(new TextScreen(buttonFont, systemImages, TextScreen.systems, TextScreen.SYSTEM));
+            helpScreens.Add(new InfoScreen(content, textFont, helpScreenRectangle));
+            helpScreens.Add(new TextScreen(textFont, systemImages, TextScreen.systems, TextScreen.SYSTEM));
 
             // From here on the count matches the list (4). Paging bounds in CheckForAction and
             // DrawNavPanel depend on it.

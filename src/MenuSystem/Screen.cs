@@ -43,7 +43,7 @@ namespace AlphaMorph.MenuSystem
         protected ContentManager content;
 
         // Sprites
-        protected SpriteFont controllerImageFont, buttonFont;
+        protected SpriteFont controllerImageFont, textFont;
 
         #endregion
 
@@ -189,7 +189,7 @@ namespace AlphaMorph.MenuSystem
             content = Globals.alphaMorph.Content;
 
             controllerImageFont = content.Load<SpriteFont>("Fonts/xboxControllerSpriteFont");
-            buttonFont = content.Load<SpriteFont>("Fonts/hudFont");
+            textFont = content.Load<SpriteFont>("Fonts/hudFont");
         }
 
 
