@@ -128,7 +128,7 @@ namespace AlphaMorph.MenuSystem
             Vector2 leftControlVector = new Vector2(buttonWidth, safeArea.Bottom);
 
             //Get some font information
-            int verticalSpacing = 100;
+            int horizontalSpacing = 100;
             int leftSpacingOffset = 0;
             float tallestController = 0;
             // These three strings are glyphs in the button-picture font; the tallest one sets how
@@ -153,7 +153,7 @@ namespace AlphaMorph.MenuSystem
             spriteBatch.DrawString(controllerImageFont, " ", new Vector2(left + offset - 10, leftControlVector.Y - controllerImageFont.MeasureString(" ").Y * 0.5f), controllerColor, 0, Vector2.One, new Vector2(0.5f, 0.5f), SpriteEffects.None, 0);
 
             //Draw Start for selcect
-            spriteBatch.DrawString(controllerImageFont, "!", new Vector2(left + offset + verticalSpacing + 10, leftControlVector.Y - controllerImageFont.MeasureString("!").Y * 0.4f), controllerColor, 0, Vector2.One, new Vector2(0.4f, 0.4f), SpriteEffects.None, 0);
+            spriteBatch.DrawString(controllerImageFont, "!", new Vector2(left + offset + horizontalSpacing + 10, leftControlVector.Y - controllerImageFont.MeasureString("!").Y * 0.4f), controllerColor, 0, Vector2.One, new Vector2(0.4f, 0.4f), SpriteEffects.None, 0);
 
             //Draw Or
             spriteBatch.DrawString(controlFont, "or", new Vector2(left + offset + 67, leftControlVector.Y - controllerImageFont.MeasureString(" ").Y*0.5f + controlFont.MeasureString("or").Y * 0.5f), Color.Lerp(Color.DarkGray, Color.Black, 0.5f));

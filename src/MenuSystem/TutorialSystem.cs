@@ -241,8 +241,8 @@ namespace AlphaMorph.MenuSystem
 			spriteBatch.Begin();
 			for (int i = 0; i < tutorials.Count; i++)
 			{
-				Vector2 textCenter = controlFont.MeasureString(tutorials[i].LessonText);
-				Vector2 drawOrigin = new Vector2(rightCenter.X - textCenter.X / 2, tutorials[i].VerticalPosition);
+				Vector2 textSize = controlFont.MeasureString(tutorials[i].LessonText);
+				Vector2 drawOrigin = new Vector2(rightCenter.X - textSize.X / 2, tutorials[i].VerticalPosition);
 				spriteBatch.DrawString(controlFont, 
 										tutorials[i].LessonText,
 										drawOrigin,
