@@ -31,7 +31,7 @@ namespace AlphaMorph.MenuSystem.Screens.HelpScreens
             demoHud.EnergyDisk.ThrustersPercentFull = 0.65f;
             demoHud.EnergyDisk.MissilesPercentFull = 0.25f;
             demoHud.EnergyDisk.EnergyPercentFull = 0.6f;
-            demoHud.PlayerPanel.UpgradesAchieved = 1 + 1;
+            demoHud.PlayerPanel.UpgradesAchieved = 2;
         }
 
         public override void Draw(SpriteBatch spritebatch, Rectangle boundaries)
