@@ -165,7 +165,7 @@ namespace AlphaMorph.Hud
             this.playerIndex = playerIndex;
             this.upgradesToAchieve = upgradesToAchieve;
 
-            // This field is not read in the shown code; if upgradesToAchieve is 0 it is infinity.
+            // This field is never read; if upgradesToAchieve is 0 it is infinity.
             upgradeBarSegmentSize = 1.0f/(float)upgradesToAchieve;
 
             Initialize();
