@@ -311,7 +311,7 @@ namespace AlphaMorph.Hud
             iconShieldLocation = new Rectangle((int)(iconThrusterLocation.Left - (iconShield.Width * ICON_SCALE)), iconThrusterLocation.Bottom, (int)(iconShield.Width * ICON_SCALE), (int)(iconShield.Height * ICON_SCALE));
             // The laser slot is sized from the missile texture and the missile slot from the
             // thruster texture. This only lines up when the icon textures share a size.
-            iconLaserLocation = new Rectangle((int)(iconThrusterLocation.Right), iconThrusterLocation.Bottom, (int)(iconMissile.Width * ICON_SCALE), (int)(iconMissile.Height * ICON_SCALE));
+            iconLaserLocation = new Rectangle(iconThrusterLocation.Right, iconThrusterLocation.Bottom, (int)(iconMissile.Width * ICON_SCALE), (int)(iconMissile.Height * ICON_SCALE));
             iconMissileLocation = new Rectangle(iconThrusterLocation.Left, iconShieldLocation.Bottom, (int)(iconThruster.Width * ICON_SCALE), (int)(iconThruster.Height * ICON_SCALE));
             // The upgrade bar starts 126px left of the centre and 9px below the top of the
             // boundaries.
@@ -361,7 +361,7 @@ namespace AlphaMorph.Hud
             //new icons
             iconThrusterLocation = new Rectangle((int)(iconShieldStart.X + (iconShield.Width * ICON_SCALE)), (int)iconShieldStart.Y, (int)(iconLaser.Width * ICON_SCALE), (int)(iconLaser.Height * ICON_SCALE));
             iconShieldLocation = new Rectangle((int)(iconThrusterLocation.Left - (iconShield.Width * ICON_SCALE)), iconThrusterLocation.Bottom, (int)(iconShield.Width * ICON_SCALE), (int)(iconShield.Height * ICON_SCALE));
-            iconLaserLocation = new Rectangle((int)(iconThrusterLocation.Right), iconThrusterLocation.Bottom, (int)(iconMissile.Width * ICON_SCALE), (int)(iconMissile.Height * ICON_SCALE));
+            iconLaserLocation = new Rectangle(iconThrusterLocation.Right, iconThrusterLocation.Bottom, (int)(iconMissile.Width * ICON_SCALE), (int)(iconMissile.Height * ICON_SCALE));
             iconMissileLocation = new Rectangle(iconThrusterLocation.Left, iconShieldLocation.Bottom, (int)(iconThruster.Width * ICON_SCALE), (int)(iconThruster.Height * ICON_SCALE));
             upgradeBarLocation = new Vector2(Globals.alphaMorph.GraphicsDevice.Viewport.TitleSafeArea.Center.X - 126, Globals.alphaMorph.GraphicsDevice.Viewport.TitleSafeArea.Top + PADDING * 4 + 1);
 
@@ -408,14 +408,14 @@ namespace AlphaMorph.Hud
         public void UpdateValues(Alpha alpha, int battleVictories)
         {
             //update the form
-            hud.EnergyDisk.EnergyPercentFull = ((float)alpha.Energy / alpha.MaxEnergy);
+            hud.EnergyDisk.EnergyPercentFull = alpha.Energy / alpha.MaxEnergy;
             // Each ratio is current energy divided by that system's upgrade cost, so 1.0 or more
             // means the upgrade can be afforded. DrawIcon relies on that threshold. Values above 1
             // are not clamped.
-            hud.EnergyDisk.LaserPercentFull = ((float)alpha.Energy / alpha.LaserUpgradeCost);
-            hud.EnergyDisk.MissilesPercentFull = ((float)alpha.Energy / alpha.MissileUpgradeCost);
-            hud.EnergyDisk.ShieldPercentFull = ((float)alpha.Energy / alpha.ShieldUpgradeCost);
-            hud.EnergyDisk.ThrustersPercentFull = ((float)alpha.Energy / alpha.ThrusterUpgradeCost);
+            hud.EnergyDisk.LaserPercentFull = alpha.Energy / alpha.LaserUpgradeCost;
+            hud.EnergyDisk.MissilesPercentFull = alpha.Energy / alpha.MissileUpgradeCost;
+            hud.EnergyDisk.ShieldPercentFull = alpha.Energy / alpha.ShieldUpgradeCost;
+            hud.EnergyDisk.ThrustersPercentFull = alpha.Energy / alpha.ThrusterUpgradeCost;
 
             hud.EnergyDisk.LaserRank = alpha.LaserLevel;
             hud.EnergyDisk.ShieldRank = alpha.ShieldLevel;
