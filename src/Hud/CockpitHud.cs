@@ -145,7 +145,7 @@ namespace AlphaMorph.Hud
             // per upgrade achieved.
             for (int i = 0; i < 4; i++)
             {
-                Rectangle segment = new Rectangle((int)(upgradeBarLocation.X + i * 64), (int)upgradeBarLocation.Y, 60, 9);
+                Rectangle segment = new Rectangle((int)(upgradeBarLocation.X + i * 64), (int)upgradeBarLocation.Y, STATUS_WIDTH, STATUS_HEIGHT);
                 Color segmentColour = i < playerPanel.UpgradesAchieved ? Color.DarkBlue : Color.DarkGray;
                 spriteBatch.Draw(swatch, segment, segmentColour);
             }
