@@ -174,10 +174,10 @@ namespace AlphaMorph.Gameplay
         /// The detailed and cockpit HUDs are always set together, so either view shows the same
         /// timer. Both must be assigned before any of these setters are called.
         /// </summary>
-        internal void SetHudTimerState(bool p)
+        internal void SetHudTimerState(bool active)
         {
-            detailedHud.Timer.Active = p;
-            cockpitHud.Timer.Active = p;
+            detailedHud.Timer.Active = active;
+            cockpitHud.Timer.Active = active;
         }
 
         internal void SetTimerValues(float wormhole, float gateway, float endOfStageTimer)
@@ -191,10 +191,10 @@ namespace AlphaMorph.Gameplay
             cockpitHud.Timer.CurrentDuration = endOfStageTimer;
         }
 
-        internal void SetTimerPercentage(float p)
+        internal void SetTimerPercentage(float percentage)
         {
-            detailedHud.Timer.TimerPercentFull = p;
-            cockpitHud.Timer.TimerPercentFull = p;
+            detailedHud.Timer.TimerPercentFull = percentage;
+            cockpitHud.Timer.TimerPercentFull = percentage;
         }
 
         internal void SetHudIncident(Color color, bool advancing)
