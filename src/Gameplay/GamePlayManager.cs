@@ -119,7 +119,7 @@ namespace AlphaMorph.Gameplay
         private TransitionDirection transitionDirection;
 
         private int temporaryStage;
-        private Boolean temporaryFlag;
+        private Boolean temporaryPreviouslyLoaded;
 
         //define a camera to be situated above area for drawing a radar
         private Matrix radarView;
@@ -628,7 +628,7 @@ namespace AlphaMorph.Gameplay
             // this frame.
             if(Globals.alphaMorph.GameStateManager.State == GameStateManager.GameState.LOADING)
             {
-                LoadStage(temporaryStage, temporaryFlag, false);
+                LoadStage(temporaryStage, temporaryPreviouslyLoaded, false);
                 return;
             }
 
@@ -1764,7 +1764,7 @@ namespace AlphaMorph.Gameplay
             if(showLoadScreen)
             {
                 temporaryStage = stage;
-                temporaryFlag = previouslyLoaded;
+                temporaryPreviouslyLoaded = previouslyLoaded;
                 eventManager.LoadingStarted(this, EventArgs.Empty);
                 return;
             }
