@@ -2293,13 +2293,9 @@ namespace AlphaMorph.Gameplay
 
         public static List<Ship> GetShips()
         {
-            List<Ship> ships = new List<Ship>();
-
             List<DynamicGameEntity> alphas = dynamicGameEntities.FindAll(dge => dge as Ship != null);
 
-            ships = alphas.Cast<Ship>().ToList();
-
-            return ships;
+            return alphas.Cast<Ship>().ToList();
         }
 
         public static DynamicGameEntity GetClosestAlpha(Vector3 position)
