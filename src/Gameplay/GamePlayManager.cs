@@ -2293,9 +2293,9 @@ namespace AlphaMorph.Gameplay
 
         public static List<Ship> GetShips()
         {
-            List<DynamicGameEntity> alphas = dynamicGameEntities.FindAll(dge => dge as Ship != null);
+            List<DynamicGameEntity> ships = dynamicGameEntities.FindAll(dge => dge as Ship != null);
 
-            return alphas.Cast<Ship>().ToList();
+            return ships.Cast<Ship>().ToList();
         }
 
         public static DynamicGameEntity GetClosestAlpha(Vector3 position)
