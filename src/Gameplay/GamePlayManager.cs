@@ -2274,7 +2274,7 @@ namespace AlphaMorph.Gameplay
 
             if (shatterableEntity != null)
             {
-                ((IShatterable)entityToRemove).IsShattered = true;
+                shatterableEntity.IsShattered = true;
             }
             else
             {
