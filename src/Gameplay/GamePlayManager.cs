@@ -1502,8 +1502,7 @@ namespace AlphaMorph.Gameplay
         {
             Globals.alphaMorph.RevertState();
 
-            Vector3 v = new Vector3(50, 50, 50);
-            Matrix m = Matrix.CreateScale(v) * Matrix.CreateTranslation(position);
+            Matrix m = Matrix.CreateScale(new Vector3(50, 50, 50)) * Matrix.CreateTranslation(position);
 
             foreach (ModelMesh modelMesh in model.Meshes)
             {
@@ -2774,9 +2773,7 @@ namespace AlphaMorph.Gameplay
                 return;
             }
 
-            float power = laser.Energy;
-
-            ship.Energy -= power;
+            ship.Energy -= laser.Energy;
 
             RemoveDynamicGameEntity(laser);
 
