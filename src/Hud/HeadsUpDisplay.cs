@@ -334,14 +334,14 @@ namespace AlphaMorph.Hud
             // The radar is the mirror image of the left icon cluster about the centre line. If the
             // laser icon's right edge is 200px from centre, the radar starts 200px right of
             // centre, level with the thruster icon.
-            Rectangle r = new Rectangle(boundaries.Center.X + (boundaries.Center.X - iconLaserLocation.Right), iconThrusterLocation.Top, radarDimension, radarDimension);
-            this.Radar.Position = r;
+            Rectangle radarRectangle = new Rectangle(boundaries.Center.X + (boundaries.Center.X - iconLaserLocation.Right), iconThrusterLocation.Top, radarDimension, radarDimension);
+            this.Radar.Position = radarRectangle;
 
             //clock
             Vector2 timerSize = tickerFont.MeasureString("88");
             // "88" is the widest two-digit value, so the clock box fits any count from 0 to 99.
             // The clock sits left of the radar, with a gap of half a laser-icon width.
-            clockLocation = new Vector2(r.Left - iconLaserLocation.Width / 2 - timerSize.X, energyLocation.Y);
+            clockLocation = new Vector2(radarRectangle.Left - iconLaserLocation.Width / 2 - timerSize.X, energyLocation.Y);
             clockBackdrop = new Rectangle((int)(clockLocation.X-PADDING), (int)(clockLocation.Y - PADDING), (int)(timerSize.X + 2*PADDING), (int)(timerSize.Y + 2 * PADDING));
             
         }
