@@ -52,10 +52,10 @@ namespace AlphaMorph.Ships
         //Ship settings
         protected ShipSettings shipSettings;
         /// <summary>
-        /// The name is used as it stands. Ship never assigns it, and ClampVelocity reads
-        /// alpha.alphaSettings instead.
+        /// Ship never assigns this. Alpha declares its own alphaSettings, which hides it and is
+        /// the one ClampVelocity reads.
         /// </summary>
-        protected AlphaSettings h;
+        protected AlphaSettings alphaSettings;
 
         //Stun effect
         protected bool stunned = false;
