@@ -660,38 +660,38 @@ namespace AlphaMorph.Ships
         {
             if(IsMorphInProgress())
                 return;
-            bool booleanReference = false;
+            bool morphAccepted = false;
 
             int shieldMorphRequest = ShieldMorphRequested();
             if (shieldMorphRequest != 0)
                 if (AttemptShieldMorph(shieldMorphRequest))
                 {
                     DisplayMorphMethod(shieldMorphRequest, "SHIELD", shieldLevel >= alphaSettings.ShieldLevelCount -1);
-                    booleanReference = true;
+                    morphAccepted = true;
                 }
 
             int laserMorphRequest = LaserMorphRequested();
-            if (!booleanReference && laserMorphRequest != 0)
+            if (!morphAccepted && laserMorphRequest != 0)
                 if (AttemptLaserMorph(laserMorphRequest))
                 {
                     DisplayMorphMethod(laserMorphRequest, "LASER", laserLevel >= alphaSettings.LaserLevelCount - 1);
-                    booleanReference = true;
+                    morphAccepted = true;
                 }
 
             int missileMorphRequest = MissileMorphRequested();
-            if (!booleanReference && missileMorphRequest != 0)
+            if (!morphAccepted && missileMorphRequest != 0)
                 if (AttemptMissileMorph(missileMorphRequest))
                 {
                     DisplayMorphMethod(missileMorphRequest, "MISSILE", missileLevel >= alphaSettings.MissileLevelCount-1);
-                    booleanReference = true;
+                    morphAccepted = true;
                 }
 
             int thrusterMorphRequest = ThrusterMorphRequested();
-            if (!booleanReference && thrusterMorphRequest != 0)
+            if (!morphAccepted && thrusterMorphRequest != 0)
                 if (AttemptThrusterMorph(thrusterMorphRequest))
                 {
                     DisplayMorphMethod(thrusterMorphRequest, "THRUSTER", thrusterLevel >= alphaSettings.ThrusterLevelCount-1);
-                        booleanReference = true;
+                        morphAccepted = true;
                 }
 
         }
