@@ -1025,10 +1025,10 @@ namespace AlphaMorph.Ships
                 Matrix cockpitWorldMatrix = Matrix.CreateFromQuaternion(orientation * Quaternion.CreateFromAxisAngle(Vector3.Up, MathHelper.Pi)) * Matrix.CreateScale(scale) * Matrix.CreateTranslation(position + offsetToWorldC);
 
                 var diskColor = Parent.Hud.EnergyDisk.MorphSystem;
-                var energy = Parent.Hud.EnergyDisk.MorphProgress;
+                var lerpAmount = Parent.Hud.EnergyDisk.MorphProgress;
                 // While a morph runs, the whole ship tints from white toward that system's color
                 // as the disk's progress rises from 0 to 1.
-                var lerpColor = Color.Lerp(Color.White, diskColor, energy);
+                var lerpColor = Color.Lerp(Color.White, diskColor, lerpAmount);
 
                 Timer timer = Parent.Hud.Timer;
                 if (timer.Active)
@@ -1039,8 +1039,8 @@ namespace AlphaMorph.Ships
                         // During gateway or wormhole opening, the tint follows the fraction of
                         // timer elapsed instead. It fades gray to white when advancing and gray to
                         // black otherwise, overriding any morph tint.
-                        energy = timer.CurrentDuration / (timer.Advancing ? timer.Gateway : timer.Wormhole);
-                        lerpColor = timer.Advancing ? Color.Lerp(Color.Gray, Color.White, energy) : Color.Lerp(Color.Gray, Color.Black, energy); 
+                        lerpAmount = timer.CurrentDuration / (timer.Advancing ? timer.Gateway : timer.Wormhole);
+                        lerpColor = timer.Advancing ? Color.Lerp(Color.Gray, Color.White, lerpAmount) : Color.Lerp(Color.Gray, Color.Black, lerpAmount); 
                     }
                 }
                 laserModel.Draw(passedCamera, laserWorldMatrix, lerpColor);
