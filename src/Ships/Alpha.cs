@@ -1576,7 +1576,7 @@ namespace AlphaMorph.Ships
             // Null, the ship itself, shattered targets and anything wholly outside the frustum are
             // ignored. Among the rest, the nearest candidate this frame wins; an equal distance
             // keeps the earlier one.
-            if (prospectiveTarget == null || (object)prospectiveTarget == (object)this || prospectiveTarget.IsShattered)
+            if (prospectiveTarget == null || prospectiveTarget == this || prospectiveTarget.IsShattered)
                 return;
           
                 if (collisionChamber.Contains(prospectiveTarget.BoundingSphere) == ContainmentType.Disjoint)
