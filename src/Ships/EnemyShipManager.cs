@@ -655,10 +655,10 @@ namespace AlphaMorph.Ships
         /// </summary>
         private Vector3 GetRandomPositionAroundPoint(Vector3 position, float distance)
         {
-            double a = random.NextDouble() * MathHelper.Pi * 2;
-            double b = random.NextDouble() * MathHelper.PiOver2;
+            double yawAngle = random.NextDouble() * MathHelper.Pi * 2;
+            double pitchAngle = random.NextDouble() * MathHelper.PiOver2;
             return position + (Vector3.Transform(Vector3.Forward,
-                Quaternion.CreateFromYawPitchRoll((float)a, (float)b, 0))) * distance;
+                Quaternion.CreateFromYawPitchRoll((float)yawAngle, (float)pitchAngle, 0))) * distance;
         }
 
         private void AdvanceLaunchPoint()
