@@ -217,8 +217,8 @@ namespace AlphaMorph.Ships
                     Vector3.Up);
             lookAtMatrix = Matrix.Transpose(lookAtMatrix);
 
-            Quaternion v = Quaternion.CreateFromRotationMatrix(lookAtMatrix);
-            orientation = Quaternion.Slerp(orientation, v, shipSettings.HomingLerpFactor);
+            Quaternion targetRotation = Quaternion.CreateFromRotationMatrix(lookAtMatrix);
+            orientation = Quaternion.Slerp(orientation, targetRotation, shipSettings.HomingLerpFactor);
         }
 
         protected void MoveTowardTargetPoint(GameTime gameTime, Vector3 targetPoint)
@@ -251,8 +251,8 @@ namespace AlphaMorph.Ships
                     Vector3.Up);
             lookAtMatrix = Matrix.Transpose(lookAtMatrix);
 
-            Quaternion v = Quaternion.CreateFromRotationMatrix(lookAtMatrix);
-            orientation = Quaternion.Slerp(orientation, v, shipSettings.HomingLerpFactor);
+            Quaternion targetRotation = Quaternion.CreateFromRotationMatrix(lookAtMatrix);
+            orientation = Quaternion.Slerp(orientation, targetRotation, shipSettings.HomingLerpFactor);
         }
 
         /// <summary>
