@@ -78,9 +78,8 @@ namespace AlphaMorph.Ships
             start.Position = origin;
             // The end point is origin + forward × length. XNA's Forward is (0,0,-1), so with the
             // identity orientation and a length of 100 the line ends at origin + (0,0,-100).
-            Vector3 temp = origin + (Vector3.Transform(Vector3.Forward, orientation) * (length));
             finish.Color = Color.White;
-            finish.Position = temp;
+            finish.Position = origin + (Vector3.Transform(Vector3.Forward, orientation) * (length));
 
             // VertexPositionColor is a struct, so the array holds copies and must be refreshed
             // whenever start or finish changes.
@@ -113,8 +112,7 @@ namespace AlphaMorph.Ships
         {
             // Only the positions change; the colours set in the constructor are kept.
             start.Position = position;
-            Vector3 temp = position + (Vector3.Transform(Vector3.Forward, orientation) * (length));
-            finish.Position = temp;
+            finish.Position = position + (Vector3.Transform(Vector3.Forward, orientation) * (length));
 
             vertices[0] = start;
             vertices[1] = finish;

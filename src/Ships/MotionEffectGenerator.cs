@@ -227,9 +227,7 @@ namespace AlphaMorph.Ships
         private void AddParticles(int index)
         {
             //add point to array at index
-            Vector3 velocity = GeneratePosition(position);
-
-            modelPositions[index] = velocity;
+            modelPositions[index] = GeneratePosition(position);
         }
         /// <summary>
         /// Each offset is between 1 and 2 radii on every axis. Calls alternate the X sign, and Y
