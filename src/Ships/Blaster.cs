@@ -122,7 +122,7 @@ namespace AlphaMorph.Ships
                     FindCoverObject();
                     break;
 
-                // KAMAKAZI has no exit in the shown code; once in it, the ship keeps closing on
+                // KAMAKAZI has no exit; once in it, the ship keeps closing on
                 // the target and firing.
                 case Status.KAMAKAZI:
                     MoveTowardTargetDGE(gameTime);

@@ -30,7 +30,7 @@ namespace AlphaMorph.Ships
 
 
         /// <summary>
-        /// Placeholder asset names and sizes that stay in effect only when the loader does not
+        /// Default asset names and sizes that stay in effect only when the loader does not
         /// replace them.
         /// </summary>
         public string texturePath = "texture_path";
