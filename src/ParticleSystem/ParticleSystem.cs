@@ -227,8 +227,8 @@ namespace AlphaMorph.ParticleSystem
             for (int i = 0; (i < howManyItems) && (freeParticles.Count > 0); i++)
             {
                 //get fist particle which is currently free
-                Particle pa = freeParticles.Dequeue();
-                InitializeParticle(pa, where);
+                Particle particle = freeParticles.Dequeue();
+                InitializeParticle(particle, where);
             }
         }
 
