@@ -61,7 +61,7 @@ namespace AlphaMorph.ParticleSystem
             maxRotationSpeed = MathHelper.PiOver4;
 
             blendState = BlendState.Additive;
-            DrawOrder = 200;
+            DrawOrder = AdditiveDrawOrder;
 
         }
 

@@ -53,7 +53,7 @@ namespace AlphaMorph.ParticleSystem
             // Alpha blending lets the smoke hide what lies behind it. DrawOrder 100 sets its place
             // among the drawn game components.
             blendState = BlendState.AlphaBlend;
-            DrawOrder = 100;
+            DrawOrder = AlphaBlendDrawOrder;
         }
     }
 }
