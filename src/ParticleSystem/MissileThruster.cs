@@ -64,9 +64,9 @@ namespace AlphaMorph.ParticleSystem
             }
         }
 
-        public void Draw(Camera camera1)
+        public void Draw(Camera camera)
         {
-            fireParticles.SetCamera(camera1.View, camera1.Projection);
+            fireParticles.SetCamera(camera.View, camera.Projection);
         }
     }
 }

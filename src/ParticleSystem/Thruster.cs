@@ -75,9 +75,9 @@ namespace AlphaMorph.ParticleSystem
         /// <summary>
         /// Only hands the camera matrices to the particle system; no drawing happens in this call.
         /// </summary>
-        public void Draw(Camera camera1)
+        public void Draw(Camera camera)
         {
-            fireParticles.SetCamera(camera1.View, camera1.Projection);
+            fireParticles.SetCamera(camera.View, camera.Projection);
         }
     }
 }
