@@ -56,9 +56,6 @@ namespace AlphaMorph.ParticleSystem
 
         public void OnExplosion(object sender, ExplosionEventArgs e)
         {
-            Vector3 position = e.Position;
-            float explosionPower = e.Power;
-
             // since we need to convert from 3d coords to 2d
             // all players use the same 2d space as different
             // screen sizes may result in things not drawing on the
