@@ -65,7 +65,7 @@ namespace AlphaMorph.ParticleSystem
                 Viewport viewport = player.PlayerViewport;
                 // The explosion is projected into each player's viewport, so one explosion adds
                 // one 2D particle burst per player.
-                Vector3 convertedLocation2 = viewport.Project(e.Position, player.Camera.Projection, player.Camera.View, Matrix.Identity);
+                Vector3 convertedLocation = viewport.Project(e.Position, player.Camera.Projection, player.Camera.View, Matrix.Identity);
                 float distance = Vector3.Distance(player.Camera.Position, e.Position);
                 // Counts as close range when the explosion is no farther from the camera than the
                 // player's own ship is.
@@ -78,8 +78,8 @@ namespace AlphaMorph.ParticleSystem
                 {
                     param = new ExplosionParticleSystem.ExplosionParameters(5, 10, 0.5f, isCloseRange);
                 }
-                explosionParticleSystem.AddParticle(new Vector2(convertedLocation2.X,
-                                convertedLocation2.Y), param);
+                explosionParticleSystem.AddParticle(new Vector2(convertedLocation.X,
+                                convertedLocation.Y), param);
             }
         }
     }
