@@ -251,10 +251,8 @@ namespace AlphaMorph.SpaceEnvironment
         public void Draw(GameTime gameTime, GameLibrary.Camera.Camera camera)
         {
 
-            // The name says world, but this is the full world-view-projection matrix given to the
-            // shader.
-            Matrix world = Matrix.CreateScale(myScale) * Matrix.CreateFromQuaternion(myRotation) * Matrix.CreateTranslation(myPosition) * camera.View * camera.Projection;
-            effect.Parameters["WorldViewProj"].SetValue(world);
+            Matrix worldViewProjection = Matrix.CreateScale(myScale) * Matrix.CreateFromQuaternion(myRotation) * Matrix.CreateTranslation(myPosition) * camera.View * camera.Projection;
+            effect.Parameters["WorldViewProj"].SetValue(worldViewProjection);
 
             effect.CurrentTechnique.Passes[0].Apply();
 
