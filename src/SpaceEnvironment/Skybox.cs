@@ -42,14 +42,14 @@ namespace AlphaMorph.SpaceEnvironment
         /// <summary>
         /// Load textures into TextureCubeMap
         /// </summary>
-        private void LoadIt(TextureCube tex, CubeMapFace cubeMapFace, string p)
+        private void LoadIt(TextureCube tex, CubeMapFace cubeMapFace, string path)
         {
-            Texture2D temp = Globals.alphaMorph.Content.Load<Texture2D>(p);
+            Texture2D image = Globals.alphaMorph.Content.Load<Texture2D>(path);
                                                                     
             // The buffer is sized from the source image, so it only matches the cube face when the
             // image has the same dimensions as the cube.
-            Color[] colors = new Color[temp.Width * temp.Height];
-            temp.GetData<Color>(colors);
+            Color[] colors = new Color[image.Width * image.Height];
+            image.GetData<Color>(colors);
             tex.SetData(cubeMapFace, colors);
 
         }
