@@ -101,14 +101,14 @@ namespace AlphaMorph.SpaceEnvironment
 
         private Vector3 GeneratePositionAtEdgeOfWorld(float yawAngle, float pitchAngle)
         {
-            return Vector3.Transform(Vector3.Forward, Quaternion.CreateFromYawPitchRoll((float)yawAngle, (float)pitchAngle, 0)) * (float)parameters.worldRadius;
+            return Vector3.Transform(Vector3.Forward, Quaternion.CreateFromYawPitchRoll(yawAngle, pitchAngle, 0)) * (float)parameters.worldRadius;
         }
 
         private Vector3 GeneratePosition(float yawAngle, float pitchAngle)
         {
             // Distance is uniform from 0 to worldRadius, so asteroids are denser near the centre
             // than near the edge.
-            return Vector3.Transform(Vector3.Forward, Quaternion.CreateFromYawPitchRoll((float)yawAngle, (float)pitchAngle, 0)) * (float)random.NextDouble() * (float)parameters.worldRadius;
+            return Vector3.Transform(Vector3.Forward, Quaternion.CreateFromYawPitchRoll(yawAngle, pitchAngle, 0)) * (float)random.NextDouble() * (float)parameters.worldRadius;
         }
 
         private Vector3 GenerateRotation()

@@ -104,7 +104,7 @@ namespace AlphaMorph.SpaceEnvironment
         {
             // Each spin component falls in [0, max) for its axis, so debris only ever spins in the
             // positive direction, and a max of 0 stops spin on that axis.
-            return (new Vector3((float)random.NextDouble() * ((float)parameters.debrisMaxYaw), (float)random.NextDouble() * ((float)parameters.debrisMaxPitch), (float)random.NextDouble() * ((float)parameters.debrisMaxRoll)));
+            return (new Vector3((float)random.NextDouble() * parameters.debrisMaxYaw, (float)random.NextDouble() * parameters.debrisMaxPitch, (float)random.NextDouble() * parameters.debrisMaxRoll));
         }
         
         /// <summary>
