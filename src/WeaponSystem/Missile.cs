@@ -314,11 +314,11 @@ namespace AlphaMorph.WeaponSystem
             int smallestIndex = 0;
             for (int i = 0; i < list.Count; i++)
             {
-                int temp = (int)Vector3.Distance(list[i].Position, this.position);
+                int distance = (int)Vector3.Distance(list[i].Position, this.position);
                 // Strict comparison, so on a tie the earlier candidate wins.
-                if (temp < smallestDistance)
+                if (distance < smallestDistance)
                 {
-                    smallestDistance = temp;
+                    smallestDistance = distance;
                     smallestIndex = i;
                 }
             }
