@@ -24,7 +24,7 @@ namespace AlphaMorph.WeaponSystem
         /// Scaled by elapsed shatter time in SetupEffect; at time 0.5 the shader gets a translation
         /// of 5 and a rotation of about 4.71.
         /// </summary>
-        const float rotationRate = 9.424778f;
+        const float rotationRate = MathHelper.Pi * 3;
         #endregion
 
         /// <summary>
