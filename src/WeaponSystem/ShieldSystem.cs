@@ -189,14 +189,12 @@ namespace AlphaMorph.WeaponSystem
         /// </summary>
         protected virtual void SetScale()
         {
-            float shieldRadiusMaxIndex = 0;
-
             // The first mesh's bounding radius alone sets the size; a model with several meshes is
             // scaled by that mesh.
-            shieldRadiusMaxIndex = shieldModel.Meshes[0].BoundingSphere.Radius;
+            float meshRadius = shieldModel.Meshes[0].BoundingSphere.Radius;
 
             //Scales the model to the configured radius.
-            scale = new Vector3((1.0f / (shieldRadiusMaxIndex)) * this.settings.radius);
+            scale = new Vector3((1.0f / (meshRadius)) * this.settings.radius);
         }
 
         /// <summary>
