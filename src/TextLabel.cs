@@ -57,7 +57,7 @@ namespace AlphaMorph
         /// <param name="font">font used for drawing the text label</param>
         public void Draw(SpriteBatch spriteBatch, SpriteFont font)
         {
-            // The colour is fixed when the label is constructed; no member shown changes it.
+            // The colour is fixed when the label is constructed; no member changes it.
             spriteBatch.DrawString(font, labelText, position, labelColour);
         }
     }
