@@ -110,8 +110,8 @@ namespace AlphaMorph.MenuSystem
                 }
             }
 
-            // Only FADING_IN is handled; once in DISPLAYING the mode is not changed again by the
-            // shown code, so the prompt stays until Start is pressed.
+            // Only FADING_IN is handled; once in DISPLAYING the mode is not changed again, so the
+            // prompt stays until Start is pressed.
             switch (mode)
             {
                 // Fade the text in.
